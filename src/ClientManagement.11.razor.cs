@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Components;
+using Volo.Abp.IdentityServer.ApiResource;
+using Volo.Abp.IdentityServer.Client;
+using Volo.Abp.IdentityServer.Client.Dtos;
+using Volo.Abp.Application.Dtos;
+
+namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
+
+public partial class ClientManagement
+{
+    /// <summary>
+    /// Loads the full client by id instead of trusting the row passed in, so the form reflects the
+    /// stored settings and child collections.
+    /// </summary>
+    protected virtual async Task EditEntityAsync(ClientWithDetailsDto dto)
+    {
+        // Without edit rights the dialog never opens and nothing is loaded.
+        if (!canEdit)
+        {
+            return;
+        }
+
+        var editingDto = await ClientAppService.GetAsync(dto.Id);
+        selectedClientId = editingDto.Id;
+
+        // Null child collections become empty lists so the form can add to them without null
+        // checks.
+        clientModel = new ClientEditModel
+        {
+            ClientName = editingDto.ClientName,
+            Description = editingDto.Description,
+            ClientUri = editingDto.ClientUri,
+            LogoUri = editingDto.LogoUri,
+            Enabled = editingDto.Enabled,
+            RequireConsent = editingDto.RequireConsent,
+            RequireRequestObject = editingDto.RequireRequestObject,
+            AllowRememberConsent = editingDto.AllowRememberConsent,
+            AllowOfflineAccess = editingDto.AllowOfflineAccess,
+            AllowAccessTokensViaBrowser = editingDto.AllowAccessTokensViaBrowser,
+            RequirePkce = editingDto.RequirePkce,
+            RequireClientSecret = editingDto.RequireClientSecret,
+            FrontChannelLogoutUri = editingDto.FrontChannelLogoutUri,
+            FrontChannelLogoutSessionRequired = editingDto.FrontChannelLogoutSessionRequired,
+            BackChannelLogoutUri = editingDto.BackChannelLogoutUri,
+            BackChannelLogoutSessionRequired = editingDto.BackChannelLogoutSessionRequired,
+            AllowedIdentityTokenSigningAlgorithms = editingDto.AllowedIdentityTokenSigningAlgorithms,
+            EnableLocalLogin = editingDto.EnableLocalLogin,
+            IncludeJwtId = editingDto.IncludeJwtId,
+            AlwaysSendClientClaims = editingDto.AlwaysSendClientClaims,
+            PairWiseSubjectSalt = editingDto.PairWiseSubjectSalt,
+            AccessTokenLifetime = editingDto.AccessTokenLifetime,
+            AccessTokenType = editingDto.AccessTokenType,
+            ConsentLifetime = editingDto.ConsentLifetime,
+            UserSsoLifetime = editingDto.UserSsoLifetime,
+            UserCodeType = editingDto.UserCodeType,
+            DeviceCodeLifetime = editingDto.DeviceCodeLifetime,
+            Secrets = editingDto.ClientSecrets?.ToList() ?? new List<ClientSecretDto>(),
+            Claims = editingDto.Claims?.ToList() ?? new List<ClientClaimDto>(),
+            Properties = editingDto.Properties?.ToList() ?? new List<ClientPropertyDto>(),
+            GrantTypes = editingDto.AllowedGrantTypes?.Select(x => x.GrantType).ToList() ?? new List<string>(),
+            IdentityProviderRestrictions = editingDto.IdentityProviderRestrictions?.Select(x => x.Provider).ToList() ?? new List<string>(),
+            RedirectUris = editingDto.RedirectUris?.Select(x => x.RedirectUri).ToList() ?? new List<string>(),
+            PostLogoutRedirectUris = editingDto.PostLogoutRedirectUris?.Select(x => x.PostLogoutRedirectUri).ToList() ?? new List<string>(),
+            CorsOrigins = editingDto.AllowedCorsOrigins?.Select(x => x.Origin).ToList() ?? new List<string>()
+        };
+
+        // Resets the per-field inputs so text typed while editing a previous client does not carry
+        // over.
+        newSecret = new ClientSecretDto() { Type = "SharedSecret" };
+        createdDate = null;
+        frontChannelLogoutUriInput = string.Empty;
+        backChannelLogoutUriInput = string.Empty;
+        corsOriginInput = string.Empty;
+        claimType = string.Empty;
+        claimValue = string.Empty;
+        selectedGrantType = "authorization_code";
+        customGrantType = string.Empty;
+        newPropertyValue = string.Empty;
+        newProperty = new ClientPropertyDto();
+
+        // Runs before the scope partition below, which works on the availableItems and
+        // apiResources lists.
+        await LoadClients();
+
+        // A client with no allowed scopes gives an empty set, so every scope stays available and
+        // every API resource maps to an empty list.
+        var allScopes = editingDto.AllowedScopes?.Select(x => x.Scope).ToHashSet() ?? new HashSet<string>();
+        // Partition scopes from cached all scopes
+        assignedItems.Clear();
+        // Order matters: assigned scopes are taken from availableItems before they are removed, so
+        // each scope ends up in exactly one of the two lists. Scopes the client has that are not
+        // in availableItems are not shown as assigned.
+        assignedItems.AddRange(availableItems.Where(x => allScopes.Contains(x)));
+        availableItems.RemoveAll(x => allScopes.Contains(x));
+        apiResourceScopes.Clear();
+        foreach (var resource in apiResources)
+        {
+            // Per API resource, keeps only the scopes the client already has; for example,
+            // resource scopes {read, write} against client scopes {read} gives [read].
+            apiResourceScopes[resource.Name] = resource.Scopes.Select(x => x.Scope).Intersect(allScopes).ToList();
+        }
+
+        if (createDialog != null)
+        {
+            await InvokeAsync(() => createDialog.ShowAsync());
+        }
+    }
+
+    protected virtual async Task OpenPermissionModalAsync(ClientWithDetailsDto dto)
+    {
+        if (canManagePermissions && permissionModal != null)
+        {
+            // "C" is passed as the permission provider name together with the client name as the
+            // key.
+            await InvokeAsync(() => permissionModal.OpenAsync("C", dto.ClientName));
+        }
+    }
+
+    protected virtual async Task CreateEntityAsync()
+    {
+        if (createClient == null)
+        {
+            return;
+        }
+
+        // Validation only runs when the form is rendered; without a form the client is saved
+        // unvalidated.
+        if (clientForm != null)
+        {
+            await clientForm.ValidateAsync();
+            if (!clientForm.IsValid)
+            {
+                return;
+            }
+        }
+
+        // Saved scopes are the assigned ones plus every identity resource scope selected,
+        // concatenated without removing duplicates.
+        var scopes = assignedRoles.ToList();
+        scopes.AddRange(identityResourceScopes.SelectMany(x => x.Value));
+        createClient.Scopes = scopes.ToArray();
+        createClient.Secrets = secrets.ToArray();
+        // If this call throws, the success message, dialog close and reload are skipped.
+        await ClientAppService.CreateAsync(createClient);
+        await UiMessageService.Success(AbpLocalizer["SavedSuccessfully"]);
+        if (clientDialog != null)
+        {
+            await InvokeAsync(CloseClientDialog);
+        }
+
+        if (clientTable != null)
+        {
+            await InvokeAsync(ReloadClients);
+        }
+    }
+}
