@@ -1,0 +1,9 @@
+// Stand-in for the string extension IsNullOrEmpty() of the package behind Volo.Abp.Core, which is
+// not used here (see README).
+namespace System
+{
+    public static class StringExtensions
+    {
+        public static bool IsNullOrEmpty(this string str) => string.IsNullOrEmpty(str);
+    }
+}
