@@ -534,7 +534,7 @@ public class ApiResourcesManagement : ComponentBase
         builder.AddComponentParameter(10, "ChildContent", (RenderFragment)RenderSearchGrid);
         builder.CloseComponent();
         
-        ComponentRenderers.ComponentRenderers.RenderServerTable<ApiResourceWithDetailsDto>(builder, 29, 30, PageList,
+        MudComponentRenderers.MudFieldRenderers.RenderServerDataTable<ApiResourceWithDetailsDto>(builder, 29, 30, PageList,
             31, ServerReload,
             32, true,
             33, true,
@@ -566,7 +566,7 @@ public class ApiResourcesManagement : ComponentBase
     
     private void RenderSearchField(RenderTreeBuilder builder)
     {
-        ComponentRenderers.ComponentRenderers.RenderPlaceholderTextField<string>(builder, 19, 20, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderSearchTextField<string>(builder, 19, 20, Margin.Dense,
             21, L["Search"],
             22, Adornment.Start,
             23, Icons.Material.Filled.Search,
@@ -716,7 +716,7 @@ public class ApiResourcesManagement : ComponentBase
     {
         if (EditingEntity.IsNew)
         {
-            ComponentRenderers.ComponentRenderers.RenderRequiredField<string>(builder, 113, 114, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderRequiredTextField<string>(builder, 113, 114, Margin.Dense,
                 115, L["Name"],
                 116, true,
                 117, EditingEntity.Name,
@@ -724,23 +724,23 @@ public class ApiResourcesManagement : ComponentBase
         }
         else
         {
-            ComponentRenderers.ComponentRenderers.RenderDisabledTextField<string>(builder, 119, 120, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderDisabledTextField<string>(builder, 119, 120, Margin.Dense,
                 121, EditingEntity.Name,
                 122, L["Name"],
                 123, true);
         }
         
-        ComponentRenderers.ComponentRenderers.RenderLabelTextField<string>(builder, 124, 125, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 124, 125, Margin.Dense,
             126, L["DisplayName"],
             127, EditingEntity.DisplayName,
             128, EventCallback.Factory.Create<string>(this, value => EditingEntity.DisplayName = value));
         
-        ComponentRenderers.ComponentRenderers.RenderValueField<string>(builder, 130, 131, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 130, 131, Margin.Dense,
             132, L["Description"],
             133, EditingEntity.Description,
             134, EventCallback.Factory.Create<string>(this, value => EditingEntity.Description = value));
         
-        ComponentRenderers.ComponentRenderers.RenderBoundField<string>(builder, 136, 137, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 136, 137, Margin.Dense,
             138, L["AllowedAccessTokenSigningAlgorithms"],
             139, EditingEntity.AllowedAccessTokenSigningAlgorithms,
             140, EventCallback.Factory.Create<string>(this, value => EditingEntity.AllowedAccessTokenSigningAlgorithms = value));
@@ -850,7 +850,7 @@ public class ApiResourcesManagement : ComponentBase
         
         if (EditingEntity.Secrets?.Any() == true)
         {
-            ComponentRenderers.ComponentRenderers.RenderDenseTable<ApiResourceSecretDto>(builder, 255, 256, EditingEntity.Secrets,
+            MudComponentRenderers.MudFieldRenderers.RenderDenseTable<ApiResourceSecretDto>(builder, 255, 256, EditingEntity.Secrets,
                 257, true,
                 258, 0,
                 259, true,
@@ -894,13 +894,13 @@ public class ApiResourcesManagement : ComponentBase
     
     private void RenderSecretTypeAndValue(RenderTreeBuilder builder)
     {
-        ComponentRenderers.ComponentRenderers.RenderSelectField<string>(builder, 211, 212, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderSelect<string>(builder, 211, 212, Margin.Dense,
             213, L["Type"],
             214, NewSecret.Type,
             215, EventCallback.Factory.Create<string>(this, value => NewSecret.Type = value),
             216, RenderSecretTypeItems);
         
-        ComponentRenderers.ComponentRenderers.RenderStyledTextField<string>(builder, 222, 223, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderClassTextField<string>(builder, 222, 223, Margin.Dense,
             224, L["Value"],
             225, "mt-2",
             226, NewSecret.Value,
@@ -911,14 +911,14 @@ public class ApiResourcesManagement : ComponentBase
     {
         foreach (var item in SecretTypes)
         {
-            ComponentRenderers.ComponentRenderers.RenderSelectItem<string>(builder, 217, 218, item.Value,
+            MudComponentRenderers.MudFieldRenderers.RenderSelectItem<string>(builder, 217, 218, item.Value,
                 219, TextContent(220, item.Label));
         }
     }
     
     private void RenderSecretDescriptionAndExpiration(RenderTreeBuilder builder)
     {
-        ComponentRenderers.ComponentRenderers.RenderInputField<string>(builder, 233, 234, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 233, 234, Margin.Dense,
             235, L["Description"],
             236, NewSecret.Description,
             237, EventCallback.Factory.Create<string>(this, value => NewSecret.Description = value));
@@ -1002,7 +1002,7 @@ public class ApiResourcesManagement : ComponentBase
         
         if (EditingEntity.Properties?.Any() == true)
         {
-            ComponentRenderers.ComponentRenderers.RenderSimpleTable<ApiResourcePropertyDto>(builder, 343, 344, EditingEntity.Properties,
+            MudComponentRenderers.MudFieldRenderers.RenderDenseTable<ApiResourcePropertyDto>(builder, 343, 344, EditingEntity.Properties,
                 345, true,
                 346, 0,
                 347, true,
@@ -1017,7 +1017,7 @@ public class ApiResourcesManagement : ComponentBase
         builder.AddComponentParameter(312, "xs", 12);
         builder.AddComponentParameter(313, "sm", 5);
         builder.AddComponentParameter(314, "ChildContent", (RenderFragment)(itemBuilder =>
-            ComponentRenderers.ComponentRenderers.RenderFieldWithValue<string>(itemBuilder, 315, 316, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(itemBuilder, 315, 316, Margin.Dense,
                 317, L["Key"],
                 318, NewProperty.Key,
                 319, EventCallback.Factory.Create<string>(this, value => NewProperty.Key = value))));
@@ -1027,7 +1027,7 @@ public class ApiResourcesManagement : ComponentBase
         builder.AddComponentParameter(322, "xs", 12);
         builder.AddComponentParameter(323, "sm", 5);
         builder.AddComponentParameter(324, "ChildContent", (RenderFragment)(itemBuilder =>
-            ComponentRenderers.ComponentRenderers.RenderBoundInputField<string>(itemBuilder, 325, 326, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(itemBuilder, 325, 326, Margin.Dense,
                 327, L["Value"],
                 328, NewProperty.Value,
                 329, EventCallback.Factory.Create<string>(this, value => NewProperty.Value = value))));

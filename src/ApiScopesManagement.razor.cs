@@ -411,7 +411,7 @@ public class ApiScopesManagement : ComponentBase
             // The numbers passed in pairs are the sequence slots for each table parameter; the
             // header and row builders use 37 to 52 and 54 to 87, which lie between the slots 36,
             // 53 and 88 they are handed over at.
-            FormRenderers2.FormRenderers2.RenderServerDataTable<ApiScopeWithDetailsDto>(content, 29, 30, _apiScopes,
+            MudComponentRenderers.MudFieldRenderers.RenderServerDataTable<ApiScopeWithDetailsDto>(content, 29, 30, _apiScopes,
                 31, ServerReload,
                 32, true,
                 33, true,
@@ -441,7 +441,7 @@ public class ApiScopesManagement : ComponentBase
         builder.AddComponentParameter(17, "sm", 4);
         builder.AddAttribute(18, "ChildContent", (RenderFragment)(item =>
         {
-            FormRenderers2.FormRenderers2.RenderAdornedTextField<string>(item, 19, 20, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderSearchTextField<string>(item, 19, 20, Margin.Dense,
                 21, L["Search"].Value,
                 22, Adornment.Start,
                 23, Icons.Material.Filled.Search,
@@ -579,18 +579,18 @@ public class ApiScopesManagement : ComponentBase
     {
         if (_operation.IsNew)
         {
-            FormRenderers2.FormRenderers2.RenderRequiredTextField<string>(builder, 113, 114, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderRequiredTextField<string>(builder, 113, 114, Margin.Dense,
                 115, L["Name"].Value,
                 116, true,
                 117, _operation.Name,
                 118, EventCallback.Factory.Create<string>(this, value => _operation.Name = value));
         }
-        FormRenderers2.FormRenderers2.RenderLabeledTextField<string>(builder, 119, 120, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 119, 120, Margin.Dense,
             121, L["DisplayName"].Value,
             122, _operation.DisplayName,
             123, EventCallback.Factory.Create<string>(this, value => _operation.DisplayName = value));
         builder.AddMarkupContent(124, "\r\n                        ");
-        FormRenderers2.FormRenderers2.RenderBoundTextField<string>(builder, 125, 126, Margin.Dense,
+        MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 125, 126, Margin.Dense,
             127, L["Description"].Value,
             128, _operation.Description,
             129, EventCallback.Factory.Create<string>(this, value => _operation.Description = value));
@@ -666,7 +666,7 @@ public class ApiScopesManagement : ComponentBase
         // only the input row.
         if (_operation.Properties?.Any() ?? false)
         {
-            FormRenderers2.FormRenderers2.RenderCompactTable<ApiScopePropertyDto>(builder, 223, 224, _operation.Properties,
+            MudComponentRenderers.MudFieldRenderers.RenderDenseTable<ApiScopePropertyDto>(builder, 223, 224, _operation.Properties,
                 225, true,
                 226, 0,
                 227, true,
@@ -682,7 +682,7 @@ public class ApiScopesManagement : ComponentBase
         builder.AddComponentParameter(193, "sm", 5);
         builder.AddAttribute(194, "ChildContent", (RenderFragment)(item =>
         {
-            FormRenderers2.FormRenderers2.RenderPlainTextField<string>(item, 195, 196, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(item, 195, 196, Margin.Dense,
                 197, L["Key"].Value,
                 198, _newProp.Key,
                 199, EventCallback.Factory.Create<string>(this, value => _newProp.Key = value));
@@ -694,7 +694,7 @@ public class ApiScopesManagement : ComponentBase
         builder.AddComponentParameter(203, "sm", 5);
         builder.AddAttribute(204, "ChildContent", (RenderFragment)(item =>
         {
-            FormRenderers2.FormRenderers2.RenderSimpleTextField<string>(item, 205, 206, Margin.Dense,
+            MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(item, 205, 206, Margin.Dense,
                 207, L["Value"].Value,
                 208, _newProp.Value,
                 209, EventCallback.Factory.Create<string>(this, value => _newProp.Value = value));

@@ -1,5 +1,5 @@
 using System.Linq;
-using FormRenderers;
+using MudComponentRenderers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -83,7 +83,7 @@ public partial class ClientManagement : ComponentBase
             // Sequence numbers 489 to 494 are passed through to the helper so each frame it emits
             // keeps a fixed number across renders; Blazor's diff matches frames by these numbers,
             // so they must stay constant and not collide with others in this builder.
-            MudComponentRenderers2.RenderRowTemplateTable<string>(builder, 489, 490, clientModel.RedirectUris, 491, true, 492, 0, 493, true, 494, RenderRedirectUriItem);
+            MudFieldRenderers.RenderHeaderlessTable<string>(builder, 489, 490, clientModel.RedirectUris, 491, true, 492, 0, 493, true, 494, RenderRedirectUriItem);
         }
     }
 
@@ -110,7 +110,7 @@ public partial class ClientManagement : ComponentBase
 
     private void RenderRedirectUriField(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderValueChangeTextField<string>(builder, 471, 472, Margin.Dense, 473, AbpLocalizer["Uri"], 474, frontChannelLogoutUriInput, 475,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 471, 472, Margin.Dense, 473, AbpLocalizer["Uri"], 474, frontChannelLogoutUriInput, 475,
             EventCallback.Factory.Create<string>(this, UpdateFrontChannelLogoutUriInput));
     }
 
@@ -190,7 +190,7 @@ public partial class ClientManagement : ComponentBase
         {
             // Sequence numbers 536 to 541 belong to the helper's frames and follow the input row's
             // 511 to 535.
-            MudComponentRenderers2.RenderRowTemplateGrid<string>(builder, 536, 537, clientModel.PostLogoutRedirectUris, 538, true, 539, 0, 540, true, 541, RenderPostLogoutUriItem);
+            MudFieldRenderers.RenderHeaderlessTable<string>(builder, 536, 537, clientModel.PostLogoutRedirectUris, 538, true, 539, 0, 540, true, 541, RenderPostLogoutUriItem);
         }
 
         builder.OpenComponent<MudCheckBox<bool>>(554);
@@ -225,7 +225,7 @@ public partial class ClientManagement : ComponentBase
 
     private void RenderPostLogoutUriField(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderMarginLabelValueField<string>(builder, 518, 519, Margin.Dense, 520, AbpLocalizer["Uri"], 521, backChannelLogoutUriInput, 522,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 518, 519, Margin.Dense, 520, AbpLocalizer["Uri"], 521, backChannelLogoutUriInput, 522,
             EventCallback.Factory.Create<string>(this, UpdateBackChannelLogoutUriInput));
     }
 
@@ -298,7 +298,7 @@ public partial class ClientManagement : ComponentBase
 
         if (clientModel.CorsOrigins?.Any() == true)
         {
-            MudComponentRenderers2.RenderRowTemplateList<string>(builder, 590, 591, clientModel.CorsOrigins, 592, true, 593, 0, 594, true, 595, RenderCorsOriginItem);
+            MudFieldRenderers.RenderHeaderlessTable<string>(builder, 590, 591, clientModel.CorsOrigins, 592, true, 593, 0, 594, true, 595, RenderCorsOriginItem);
         }
     }
 
@@ -320,7 +320,7 @@ public partial class ClientManagement : ComponentBase
 
     private void RenderCorsOriginField(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderLabeledValueChangeField<string>(builder, 572, 573, Margin.Dense, 574, AbpLocalizer["Uri"], 575, corsOriginInput, 576,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 572, 573, Margin.Dense, 574, AbpLocalizer["Uri"], 575, corsOriginInput, 576,
             EventCallback.Factory.Create<string>(this, UpdateCorsOriginInput));
     }
 
@@ -393,7 +393,7 @@ public partial class ClientManagement : ComponentBase
         {
             // The header fragment and row fragment take separate sequence numbers, 672 and 690, so
             // the gap leaves room for frames the header renders.
-            MudComponentRenderers2.RenderHeaderTemplateTable<ClientSecretDto>(builder, 667, 668, clientModel.Secrets, 669, true, 670, 0, 671, true, 672,
+            MudFieldRenderers.RenderDenseTable<ClientSecretDto>(builder, 667, 668, clientModel.Secrets, 669, true, 670, 0, 671, true, 672,
                 RenderSecretTableHeader, 690, RenderSecretRow);
         }
     }

@@ -602,7 +602,7 @@ public class IdentityResourcesManagement : ComponentBase
             MudFieldRenderers.RenderDisabledTextField<string>(builder, 119, 120, Margin.Dense, 121, Model.Name, 122, L["Name"], 123, true);
         }
 
-        MudFieldRenderers.N2cPrig6K<string>(builder, 124, 125, Margin.Dense, 126, L["DisplayName"], 127, Model.DisplayName, 128,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 124, 125, Margin.Dense, 126, L["DisplayName"], 127, Model.DisplayName, 128,
             EventCallback.Factory.Create<string>(this, value => Model.DisplayName = value));
         builder.AddMarkupContent(129, "\r\n                        ");
         MudFieldRenderers.RenderBoundTextField<string>(builder, 130, 131, Margin.Dense, 132, L["Description"], 133, Model.Description, 134,

@@ -150,5 +150,104 @@ namespace MudComponentRenderers
             builder.AddComponentParameter(rowTemplateSequence, "RowTemplate", (object?)rowTemplate);
             builder.CloseComponent();
         }
+
+        /// <summary>
+        /// Renders a labelled, two-way bound field with a CSS class, such as a top margin.
+        /// </summary>
+        public static void RenderClassTextField<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, int marginSequence, global::MudBlazor.Margin margin, int labelSequence, string label, int classSequence, string cssClass, int valueSequence, TValue value, int valueChangedSequence, global::Microsoft.AspNetCore.Components.EventCallback<TValue> valueChanged)
+        {
+            builder.OpenComponent<global::MudBlazor.MudTextField<TValue>>(sequence);
+            builder.AddComponentParameter(marginSequence, "Margin", (object?)margin);
+            builder.AddComponentParameter(labelSequence, "Label", (object?)label);
+            builder.AddComponentParameter(classSequence, "Class", (object?)cssClass);
+            builder.AddComponentParameter(valueSequence, "Value", (object?)value);
+            builder.AddComponentParameter(valueChangedSequence, "ValueChanged", (object?)valueChanged);
+            builder.CloseComponent();
+        }
+
+        /// <summary>
+        /// Renders a labelled field with the Required flag and a CSS class, two-way bound.
+        /// </summary>
+        public static void RenderRequiredClassTextField<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, int marginSequence, global::MudBlazor.Margin margin, int labelSequence, string label, int requiredSequence, bool required, int classSequence, string cssClass, int valueSequence, TValue value, int valueChangedSequence, global::Microsoft.AspNetCore.Components.EventCallback<TValue> valueChanged)
+        {
+            builder.OpenComponent<global::MudBlazor.MudTextField<TValue>>(sequence);
+            builder.AddComponentParameter(marginSequence, "Margin", (object?)margin);
+            builder.AddComponentParameter(labelSequence, "Label", (object?)label);
+            builder.AddComponentParameter(requiredSequence, "Required", (object?)required);
+            builder.AddComponentParameter(classSequence, "Class", (object?)cssClass);
+            builder.AddComponentParameter(valueSequence, "Value", (object?)value);
+            builder.AddComponentParameter(valueChangedSequence, "ValueChanged", (object?)valueChanged);
+            builder.CloseComponent();
+        }
+
+        /// <summary>
+        /// Renders a labelled, two-way bound text area of the given number of lines with a CSS class.
+        /// </summary>
+        public static void RenderMultilineTextField<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, int marginSequence, global::MudBlazor.Margin margin, int labelSequence, string label, int linesSequence, int lines, int classSequence, string cssClass, int valueSequence, TValue value, int valueChangedSequence, global::Microsoft.AspNetCore.Components.EventCallback<TValue> valueChanged)
+        {
+            builder.OpenComponent<global::MudBlazor.MudTextField<TValue>>(sequence);
+            builder.AddComponentParameter(marginSequence, "Margin", (object?)margin);
+            builder.AddComponentParameter(labelSequence, "Label", (object?)label);
+            builder.AddComponentParameter(linesSequence, "Lines", (object?)lines);
+            builder.AddComponentParameter(classSequence, "Class", (object?)cssClass);
+            builder.AddComponentParameter(valueSequence, "Value", (object?)value);
+            builder.AddComponentParameter(valueChangedSequence, "ValueChanged", (object?)valueChanged);
+            builder.CloseComponent();
+        }
+
+        /// <summary>
+        /// Renders a labelled, two-way bound MudSelect whose options come from the child content.
+        /// </summary>
+        public static void RenderSelect<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, int marginSequence, global::MudBlazor.Margin margin, int labelSequence, string label, int valueSequence, TValue value, int valueChangedSequence, global::Microsoft.AspNetCore.Components.EventCallback<TValue> valueChanged, int childContentSequence, global::Microsoft.AspNetCore.Components.RenderFragment childContent)
+        {
+            builder.OpenComponent<global::MudBlazor.MudSelect<TValue>>(sequence);
+            builder.AddComponentParameter(marginSequence, "Margin", (object?)margin);
+            builder.AddComponentParameter(labelSequence, "Label", (object?)label);
+            builder.AddComponentParameter(valueSequence, "Value", (object?)value);
+            builder.AddComponentParameter(valueChangedSequence, "ValueChanged", (object?)valueChanged);
+            builder.AddComponentParameter(childContentSequence, "ChildContent", (object?)childContent);
+            builder.CloseComponent();
+        }
+
+        /// <summary>
+        /// Renders one MudSelect option: the stored value and the content shown for it.
+        /// </summary>
+        public static void RenderSelectItem<TValue>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, int valueSequence, TValue value, int childContentSequence, global::Microsoft.AspNetCore.Components.RenderFragment childContent)
+        {
+            builder.OpenComponent<global::MudBlazor.MudSelectItem<TValue>>(sequence);
+            builder.AddComponentParameter(valueSequence, "Value", (object?)value);
+            builder.AddComponentParameter(childContentSequence, "ChildContent", (object?)childContent);
+            builder.CloseComponent();
+        }
+
+        /// <summary>
+        /// Renders a MudTable from an in-memory Items collection with rows only, no header.
+        /// </summary>
+        public static void RenderHeaderlessTable<[global::System.Diagnostics.CodeAnalysis.DynamicallyAccessedMembers(global::System.Diagnostics.CodeAnalysis.DynamicallyAccessedMemberTypes.PublicParameterlessConstructor)] TItem>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, int itemsSequence, global::System.Collections.Generic.IEnumerable<TItem> items, int denseSequence, bool dense, int elevationSequence, int elevation, int borderedSequence, bool bordered, int rowTemplateSequence, global::Microsoft.AspNetCore.Components.RenderFragment<TItem?> rowTemplate)
+        {
+            builder.OpenComponent<global::MudBlazor.MudTable<TItem>>(sequence);
+            builder.AddComponentParameter(itemsSequence, "Items", (object?)items);
+            builder.AddComponentParameter(denseSequence, "Dense", (object?)dense);
+            builder.AddComponentParameter(elevationSequence, "Elevation", (object?)elevation);
+            builder.AddComponentParameter(borderedSequence, "Bordered", (object?)bordered);
+            builder.AddComponentParameter(rowTemplateSequence, "RowTemplate", (object?)rowTemplate);
+            builder.CloseComponent();
+        }
+
+        /// <summary>
+        /// Renders a MudTable from an in-memory Items collection, like RenderDenseTable, with a CSS class.
+        /// </summary>
+        public static void RenderClassDenseTable<[global::System.Diagnostics.CodeAnalysis.DynamicallyAccessedMembers(global::System.Diagnostics.CodeAnalysis.DynamicallyAccessedMemberTypes.PublicParameterlessConstructor)] TItem>(global::Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, int itemsSequence, global::System.Collections.Generic.IEnumerable<TItem> items, int denseSequence, bool dense, int elevationSequence, int elevation, int borderedSequence, bool bordered, int classSequence, string cssClass, int headerContentSequence, global::Microsoft.AspNetCore.Components.RenderFragment headerContent, int rowTemplateSequence, global::Microsoft.AspNetCore.Components.RenderFragment<TItem?> rowTemplate)
+        {
+            builder.OpenComponent<global::MudBlazor.MudTable<TItem>>(sequence);
+            builder.AddComponentParameter(itemsSequence, "Items", (object?)items);
+            builder.AddComponentParameter(denseSequence, "Dense", (object?)dense);
+            builder.AddComponentParameter(elevationSequence, "Elevation", (object?)elevation);
+            builder.AddComponentParameter(borderedSequence, "Bordered", (object?)bordered);
+            builder.AddComponentParameter(classSequence, "Class", (object?)cssClass);
+            builder.AddComponentParameter(headerContentSequence, "HeaderContent", (object?)headerContent);
+            builder.AddComponentParameter(rowTemplateSequence, "RowTemplate", (object?)rowTemplate);
+            builder.CloseComponent();
+        }
     }
 }
