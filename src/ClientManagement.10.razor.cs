@@ -23,7 +23,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
 [Route("/{culture}/identityserver/clients")]
 public partial class ClientManagement : ComponentBase
 {
-    protected async override Task OnInitializedAsync()
+    private async Task LoadClients()
     {
         // Identity scope names feed both the role list and the item list, which are refilled
         // rather than appended to.
@@ -93,7 +93,7 @@ public partial class ClientManagement : ComponentBase
     {
         // The permission is checked again here, not only in the UI, so a call without delete
         // rights returns quietly.
-        if (!HasDeletePermission)
+        if (!canDelete)
         {
             return;
         }

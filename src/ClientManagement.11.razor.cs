@@ -159,4 +159,46 @@ public partial class ClientManagement
             await InvokeAsync(ReloadClients);
         }
     }
+
+    /// <summary>
+    /// The edit dialog's working copy of a client, filled by EditEntityAsync and read by Save.
+    /// </summary>
+    private class ClientEditModel
+    {
+        public string? ClientName { get; set; }
+        public string? Description { get; set; }
+        public string? ClientUri { get; set; }
+        public string? LogoUri { get; set; }
+        public bool Enabled { get; set; }
+        public bool RequireConsent { get; set; }
+        public bool RequireRequestObject { get; set; }
+        public bool AllowRememberConsent { get; set; }
+        public bool AllowOfflineAccess { get; set; }
+        public bool AllowAccessTokensViaBrowser { get; set; }
+        public bool RequirePkce { get; set; }
+        public bool RequireClientSecret { get; set; }
+        public string? FrontChannelLogoutUri { get; set; }
+        public bool FrontChannelLogoutSessionRequired { get; set; }
+        public string? BackChannelLogoutUri { get; set; }
+        public bool BackChannelLogoutSessionRequired { get; set; }
+        public string? AllowedIdentityTokenSigningAlgorithms { get; set; }
+        public bool EnableLocalLogin { get; set; }
+        public bool IncludeJwtId { get; set; }
+        public bool AlwaysSendClientClaims { get; set; }
+        public string? PairWiseSubjectSalt { get; set; }
+        public int AccessTokenLifetime { get; set; }
+        public int AccessTokenType { get; set; }
+        public int? ConsentLifetime { get; set; }
+        public int? UserSsoLifetime { get; set; }
+        public string? UserCodeType { get; set; }
+        public int DeviceCodeLifetime { get; set; }
+        public List<ClientSecretDto> Secrets { get; set; } = [];
+        public List<ClientClaimDto> Claims { get; set; } = [];
+        public List<ClientPropertyDto> Properties { get; set; } = [];
+        public List<string> GrantTypes { get; set; } = [];
+        public List<string> IdentityProviderRestrictions { get; set; } = [];
+        public List<string> RedirectUris { get; set; } = [];
+        public List<string> PostLogoutRedirectUris { get; set; } = [];
+        public List<string> CorsOrigins { get; set; } = [];
+    }
 }

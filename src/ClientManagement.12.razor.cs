@@ -107,7 +107,7 @@ public partial class ClientManagement : ComponentBase
             .IsGrantedAsync("IdentityServer.Client.Create");
         canEdit = await AuthorizationService
             .IsGrantedAsync("IdentityServer.Client.Update");
-        canDeleteClient = await AuthorizationService
+        canDelete = await AuthorizationService
             .IsGrantedAsync("IdentityServer.Client.Delete");
         canManagePermissions = await AuthorizationService
             .IsGrantedAsync("IdentityServer.Client.ManagePermissions");

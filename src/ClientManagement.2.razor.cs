@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using FormRenderers;
+using MudComponentRenderers;
 using Volo.Abp.IdentityServer.Client;
 using Volo.Abp.IdentityServer.Client.Dtos;
 using Microsoft.AspNetCore.Components;
@@ -86,7 +86,7 @@ public partial class ClientManagement
         // The numeric arguments are render-tree sequence numbers; they must stay constant per call
         // site so Blazor's diff can match frames between renders. Renumbering or reusing them
         // across branches makes the diff rebuild or mismatch components instead of updating them.
-        MudComponentRenderers2.RenderServerDataTable<ClientWithDetailsDto>(builder, 29, 30, clients, 31, LoadTableData, 32, true, 33, true, 34, true, 35, 0, 36, BuildTableHeader, 49, BuildClientRow, 82, pagerBuilder =>
+        MudFieldRenderers.RenderServerDataTable<ClientWithDetailsDto>(builder, 29, 30, clients, 31, ServerReloadAsync, 32, true, 33, true, 34, true, 35, 0, 36, BuildTableHeader, 49, BuildClientRow, 82, pagerBuilder =>
         {
             pagerBuilder.OpenComponent<MudTablePager>(83);
             pagerBuilder.CloseComponent();
@@ -113,7 +113,7 @@ public partial class ClientManagement
     {
         // Key presses go to OnSearchKeyDown while text changes only update filterText, so typing
         // alone does not reload the table.
-        MudComponentRenderers2.RenderAdornedTextField<string>(builder, 19, 20, Margin.Dense, 21, AbpLocalizer["Search"].Value, 22, Adornment.Start, 23, Icons.Material.Filled.Search, 24, true, 25, EventCallback.Factory.Create<KeyboardEventArgs>(this, OnSearchKeyDown), 26, filterText, 27, EventCallback.Factory.Create<string>(this, SetSearchText));
+        MudFieldRenderers.RenderSearchTextField<string>(builder, 19, 20, Margin.Dense, 21, AbpLocalizer["Search"].Value, 22, Adornment.Start, 23, Icons.Material.Filled.Search, 24, true, 25, EventCallback.Factory.Create<KeyboardEventArgs>(this, OnSearchKeyDown), 26, filterText, 27, EventCallback.Factory.Create<string>(this, SetSearchText));
     }
 
     private void SetSearchText(string value)
@@ -175,7 +175,7 @@ public partial class ClientManagement
                 menuBuilder.AddComponentParameter(59, "Disabled", !canEdit);
                 // Each lambda captures this row's context, so the action always targets the row
                 // that was clicked, not the last rendered one.
-                menuBuilder.AddComponentParameter(60, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditClient(context)));
+                menuBuilder.AddComponentParameter(60, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => EditEntityAsync(context)));
                 menuBuilder.AddAttribute(61, "ChildContent", (RenderFragment)BuildEditMenuItem);
                 menuBuilder.CloseComponent();
                 // The permissions item is left out entirely instead of disabled, unlike edit and
@@ -183,13 +183,13 @@ public partial class ClientManagement
                 if (canManagePermissions)
                 {
                     menuBuilder.OpenComponent<MudMenuItem>(63);
-                    menuBuilder.AddComponentParameter(64, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => CloneClient(context)));
+                    menuBuilder.AddComponentParameter(64, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => OpenPermissionModalAsync(context)));
                     menuBuilder.AddAttribute(65, "ChildContent", (RenderFragment)BuildPermissionsMenuItem);
                     menuBuilder.CloseComponent();
                 }
                 menuBuilder.OpenComponent<MudMenuItem>(67);
                 menuBuilder.AddComponentParameter(68, "Disabled", !canDelete);
-                menuBuilder.AddComponentParameter(69, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => ConfirmDeleteClient(context)));
+                menuBuilder.AddComponentParameter(69, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteClientAsync(context)));
                 menuBuilder.AddAttribute(70, "ChildContent", (RenderFragment)BuildDeleteMenuItem);
                 menuBuilder.CloseComponent();
             }));
@@ -309,15 +309,15 @@ public partial class ClientManagement
 
     private void BuildBasicTab(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderRequiredTextField<string>(builder, 107, 108, Margin.Dense, 109, AbpLocalizer["ClientId"].Value, 110, true, 111, createClient.ClientId, 112, EventCallback.Factory.Create<string>(this, SetClientId));
+        MudFieldRenderers.RenderRequiredTextField<string>(builder, 107, 108, Margin.Dense, 109, AbpLocalizer["ClientId"].Value, 110, true, 111, createClient.ClientId, 112, EventCallback.Factory.Create<string>(this, SetClientId));
         builder.AddMarkupContent(113, "\r\n                        ");
-        MudComponentRenderers2.RenderRequiredStyledTextField<string>(builder, 114, 115, Margin.Dense, 116, AbpLocalizer["ClientName"].Value, 117, true, 118, "mt-2", 119, createClient.ClientName, 120, EventCallback.Factory.Create<string>(this, SetClientName));
+        MudFieldRenderers.RenderRequiredClassTextField<string>(builder, 114, 115, Margin.Dense, 116, AbpLocalizer["ClientName"].Value, 117, true, 118, "mt-2", 119, createClient.ClientName, 120, EventCallback.Factory.Create<string>(this, SetClientName));
         builder.AddMarkupContent(121, "\r\n                        ");
-        MudComponentRenderers2.RenderMultilineTextField<string>(builder, 122, 123, Margin.Dense, 124, AbpLocalizer["Description"].Value, 125, 3, 126, "mt-2", 127, createClient.Description, 128, EventCallback.Factory.Create<string>(this, SetDescription2));
+        MudFieldRenderers.RenderMultilineTextField<string>(builder, 122, 123, Margin.Dense, 124, AbpLocalizer["Description"].Value, 125, 3, 126, "mt-2", 127, createClient.Description, 128, EventCallback.Factory.Create<string>(this, SetDescription2));
         builder.AddMarkupContent(129, "\r\n                        ");
-        MudComponentRenderers2.RenderLabeledClassTextField<string>(builder, 130, 131, Margin.Dense, 132, AbpLocalizer["ClientUri"].Value, 133, "mt-2", 134, createClient.ClientUri, 135, EventCallback.Factory.Create<string>(this, SetClientUri));
+        MudFieldRenderers.RenderClassTextField<string>(builder, 130, 131, Margin.Dense, 132, AbpLocalizer["ClientUri"].Value, 133, "mt-2", 134, createClient.ClientUri, 135, EventCallback.Factory.Create<string>(this, SetClientUri));
         builder.AddMarkupContent(136, "\r\n                        ");
-        MudComponentRenderers2.RenderLabeledClassValueTextField<string>(builder, 137, 138, Margin.Dense, 139, AbpLocalizer["LogoUri"].Value, 140, "mt-2", 141, createClient.LogoUri, 142, EventCallback.Factory.Create<string>(this, SetLogoUri2));
+        MudFieldRenderers.RenderClassTextField<string>(builder, 137, 138, Margin.Dense, 139, AbpLocalizer["LogoUri"].Value, 140, "mt-2", 141, createClient.LogoUri, 142, EventCallback.Factory.Create<string>(this, SetLogoUri2));
         builder.AddMarkupContent(143, "\r\n                        ");
         builder.OpenComponent<MudCheckBox<bool>>(144);
         builder.AddComponentParameter(145, "Color", Color.Primary);

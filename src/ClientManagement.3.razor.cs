@@ -94,7 +94,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(5, "Variant", Variant.Filled);
         builder.AddComponentParameter(6, "Color", Color.Primary);
         builder.AddComponentParameter(7, "Size", Size.Small);
-        builder.AddComponentParameter(8, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, UpdateClient));
+        builder.AddComponentParameter(8, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddClientSecret));
         builder.AddAttribute(9, "ChildContent", new RenderFragment(RenderAddButtonText));
         builder.CloseComponent();
         builder.CloseElement();

@@ -1,8 +1,9 @@
-using FormRenderers;
+using MudComponentRenderers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MudBlazor;
+using Volo.Abp.PermissionManagement.Blazor.MudBlazor.Components;
 
 namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
 {
@@ -16,7 +17,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
         private void RenderDialogActions(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudButton>(329);
-            builder.AddComponentParameter(330, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, DeleteClient));
+            builder.AddComponentParameter(330, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClientDialogAsync));
             builder.AddAttribute(331, "ChildContent", new RenderFragment(RenderCancelLabel));
             builder.CloseComponent();
             // This whitespace markup keeps the same spacing between the two buttons as the markup
@@ -27,7 +28,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddComponentParameter(336, "Variant", Variant.Filled);
             // Callbacks built with this component as receiver re-render the component once the
             // handler finishes, so the dialog reflects any state the handler changes.
-            builder.AddComponentParameter(337, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveNewClient));
+            builder.AddComponentParameter(337, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CreateEntityAsync));
             builder.AddAttribute(338, "ChildContent", new RenderFragment(RenderSaveLabel));
             builder.CloseComponent();
         }
@@ -45,12 +46,46 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
         }
 
         /// <summary>
+        /// The edit dialog's buttons, laid out like RenderDialogActions: Cancel closes the dialog,
+        /// Save updates the client.
+        /// </summary>
+        private void BuildFooterButtons(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<MudButton>(1108);
+            builder.AddComponentParameter(1109, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleCreateDialogAsync));
+            builder.AddAttribute(1110, "ChildContent", new RenderFragment(RenderCancelLabel));
+            builder.CloseComponent();
+            builder.AddMarkupContent(1111, "\r\n        ");
+            builder.OpenComponent<MudButton>(1112);
+            builder.AddComponentParameter(1113, "Color", Color.Primary);
+            builder.AddComponentParameter(1114, "Variant", Variant.Filled);
+            builder.AddComponentParameter(1115, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Save));
+            builder.AddAttribute(1116, "ChildContent", new RenderFragment(RenderSaveLabel));
+            builder.CloseComponent();
+        }
+
+        /// <summary>
         /// Called by the reference-capture frame of the dialog. It runs after render, so
         /// clientDialog is unset during the first render pass.
         /// </summary>
         private void SetDialogReference(object value)
         {
             clientDialog = (MudDialog)value;
+        }
+
+        private void SetDialogReference2(object value)
+        {
+            createDialog = (MudDialog)value;
+        }
+
+        private void SetFormReference(object value)
+        {
+            mudForm = (MudForm)value;
+        }
+
+        private void SetPermissionModalReference(object value)
+        {
+            permissionModal = (PermissionManagementModal)value;
         }
 
         private void RenderTitle(RenderTreeBuilder builder)
@@ -157,7 +192,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(983, "\r\n                    ");
             builder.OpenComponent<MudTabPanel>(984);
             builder.AddComponentParameter(985, "Text", (string)AbpLocalizer["IdentityProviderRestrictions"]);
-            builder.AddAttribute(986, "ChildContent", new RenderFragment(RenderIdentityProviderRestrictionsSection));
+            builder.AddAttribute(986, "ChildContent", new RenderFragment(AddIdentityProviderRestrictionsControl));
             builder.CloseComponent();
             builder.AddMarkupContent(1037, "\r\n                    ");
             builder.OpenComponent<MudTabPanel>(1038);
@@ -172,14 +207,14 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             // not overlap numbers used elsewhere in this method. Value plus ValueChanged gives
             // two-way binding: the setter writes the edit into clientModel, and the next render
             // reads it back.
-            MudComponentRenderers2.RenderValueOnlyTextField<string>(builder, 363, 364, Margin.Dense, 365, (string)AbpLocalizer["ClientName"], 366, clientModel.ClientName, 367, EventCallback.Factory.Create<string>(this, SetClientName2));
+            MudFieldRenderers.RenderLabeledTextField<string>(builder, 363, 364, Margin.Dense, 365, (string)AbpLocalizer["ClientName"], 366, clientModel.ClientName, 367, EventCallback.Factory.Create<string>(this, SetClientName2));
             builder.AddMarkupContent(368, "\r\n                        ");
             // The 3 is the number of visible lines for the multiline description box.
-            MudComponentRenderers2.RenderMultilineClassTextField<string>(builder, 369, 370, Margin.Dense, 371, (string)AbpLocalizer["Description"], 372, 3, 373, "mt-2", 374, clientModel.Description, 375, EventCallback.Factory.Create<string>(this, SetDescription));
+            MudFieldRenderers.RenderMultilineTextField<string>(builder, 369, 370, Margin.Dense, 371, (string)AbpLocalizer["Description"], 372, 3, 373, "mt-2", 374, clientModel.Description, 375, EventCallback.Factory.Create<string>(this, SetDescription));
             builder.AddMarkupContent(376, "\r\n                        ");
-            MudComponentRenderers2.RenderClassOnlyTextField<string>(builder, 377, 378, Margin.Dense, 379, (string)AbpLocalizer["ClientUri"], 380, "mt-2", 381, clientModel.ClientUri, 382, EventCallback.Factory.Create<string>(this, SetClientUri));
+            MudFieldRenderers.RenderClassTextField<string>(builder, 377, 378, Margin.Dense, 379, (string)AbpLocalizer["ClientUri"], 380, "mt-2", 381, clientModel.ClientUri, 382, EventCallback.Factory.Create<string>(this, SetClientUri2));
             builder.AddMarkupContent(383, "\r\n                        ");
-            MudComponentRenderers2.RenderStyledLabeledTextField<string>(builder, 384, 385, Margin.Dense, 386, (string)AbpLocalizer["LogoUri"], 387, "mt-2", 388, clientModel.LogoUri, 389, EventCallback.Factory.Create<string>(this, SetLogoUri));
+            MudFieldRenderers.RenderClassTextField<string>(builder, 384, 385, Margin.Dense, 386, (string)AbpLocalizer["LogoUri"], 387, "mt-2", 388, clientModel.LogoUri, 389, EventCallback.Factory.Create<string>(this, SetLogoUri));
             builder.AddMarkupContent(390, "\r\n                        ");
             // The five checkboxes from here onward share one pattern. Color applies when the box
             // is checked, and UncheckedColor is passed as a nullable value to match the
@@ -205,7 +240,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddComponentParameter(407, "UncheckedColor", (Color?)Color.Default);
             builder.AddComponentParameter(408, "Label", (string)AbpLocalizer["AllowRememberConsent"]);
             builder.AddComponentParameter(409, "Value", clientModel.AllowRememberConsent);
-            builder.AddComponentParameter(410, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetAllowRememberConsent));
+            builder.AddComponentParameter(410, "ValueChanged", EventCallback.Factory.Create<bool>(this, OnAllowRememberConsentChanged));
             builder.CloseComponent();
             builder.AddMarkupContent(411, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(412);
@@ -226,7 +261,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(425, "\r\n                        ");
             // The front-channel logout URI and its session-required flag sit next to each other.
             // The same holds for the back-channel pair further down.
-            MudComponentRenderers2.RenderClassFieldTextField<string>(builder, 426, 427, Margin.Dense, 428, (string)AbpLocalizer["FrontChannelLogoutUri"], 429, "mt-2", 430, clientModel.FrontChannelLogoutUri, 431, EventCallback.Factory.Create<string>(this, SetFrontChannelLogoutUri));
+            MudFieldRenderers.RenderClassTextField<string>(builder, 426, 427, Margin.Dense, 428, (string)AbpLocalizer["FrontChannelLogoutUri"], 429, "mt-2", 430, clientModel.FrontChannelLogoutUri, 431, EventCallback.Factory.Create<string>(this, SetFrontChannelLogoutUri));
             builder.AddMarkupContent(432, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(433);
             builder.AddComponentParameter(434, "Color", Color.Primary);
@@ -236,19 +271,19 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddComponentParameter(438, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetFrontChannelLogoutSessionRequired));
             builder.CloseComponent();
             builder.AddMarkupContent(439, "\r\n                        ");
-            MudComponentRenderers2.RenderClassBoundTextField<string>(builder, 440, 441, Margin.Dense, 442, (string)AbpLocalizer["BackChannelLogoutUri"], 443, "mt-2", 444, clientModel.BackChannelLogoutUri, 445, EventCallback.Factory.Create<string>(this, SetBackChannelLogoutUri));
+            MudFieldRenderers.RenderClassTextField<string>(builder, 440, 441, Margin.Dense, 442, (string)AbpLocalizer["BackChannelLogoutUri"], 443, "mt-2", 444, clientModel.BackChannelLogoutUri, 445, EventCallback.Factory.Create<string>(this, SetBackChannelLogoutUri));
             builder.AddMarkupContent(446, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(447);
             builder.AddComponentParameter(448, "Color", Color.Primary);
             builder.AddComponentParameter(449, "UncheckedColor", (Color?)Color.Default);
             builder.AddComponentParameter(450, "Label", (string)AbpLocalizer["BackChannelLogoutSessionRequired"]);
             builder.AddComponentParameter(451, "Value", clientModel.BackChannelLogoutSessionRequired);
-            builder.AddComponentParameter(452, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetBackChannelLogoutSessionRequired));
+            builder.AddComponentParameter(452, "ValueChanged", EventCallback.Factory.Create<bool>(this, OnBackChannelLogoutSessionRequiredChanged));
             builder.CloseComponent();
             builder.AddMarkupContent(453, "\r\n                        ");
             // Signing algorithms are edited as one free-text string. No splitting or validation
             // happens in this method.
-            MudComponentRenderers2.RenderClassBoundInputField<string>(builder, 454, 455, Margin.Dense, 456, (string)AbpLocalizer["AllowedIdentityTokenSigningAlgorithms"], 457, "mt-2", 458, clientModel.AllowedIdentityTokenSigningAlgorithms, 459, EventCallback.Factory.Create<string>(this, SetAllowedIdentityTokenSigningAlgorithms));
+            MudFieldRenderers.RenderClassTextField<string>(builder, 454, 455, Margin.Dense, 456, (string)AbpLocalizer["AllowedIdentityTokenSigningAlgorithms"], 457, "mt-2", 458, clientModel.AllowedIdentityTokenSigningAlgorithms, 459, EventCallback.Factory.Create<string>(this, SetAllowedIdentityTokenSigningAlgorithms));
         }
 
         /// <summary>
@@ -265,7 +300,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             clientModel.Description = value;
         }
 
-        private void SetClientUri(string value)
+        private void SetClientUri2(string value)
         {
             clientModel.ClientUri = value;
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using FormRenderers;
+using MudComponentRenderers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -32,9 +32,9 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(661, "Variant", Variant.Filled);
         builder.AddComponentParameter(662, "Color", Color.Primary);
         builder.AddComponentParameter(663, "Size", Size.Small);
-        // The button's click is wired to LoadClientSecrets; the fields above only write into
+        // The button's click is wired to AddNewClientSecret; the fields above only write into
         // newSecret and createdDate.
-        builder.AddComponentParameter(664, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(LoadClientSecrets)));
+        builder.AddComponentParameter(664, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddNewClientSecret)));
         builder.AddAttribute(665, "ChildContent", (RenderFragment)RenderAddNewLabel);
         builder.CloseComponent();
         builder.CloseElement();
@@ -63,10 +63,10 @@ public partial class ClientManagement : ComponentBase
     {
         // Binding is one-way value plus change callback, so newSecret.Type updates only through
         // SetSecretType.
-        MudComponentRenderers2.RenderSelectWithContent<string>(builder, 623, 624, Margin.Dense, 625, AbpLocalizer["Type"], 626, newSecret.Type, 627,
+        MudFieldRenderers.RenderSelect<string>(builder, 623, 624, Margin.Dense, 625, AbpLocalizer["Type"], 626, newSecret.Type, 627,
             EventCallback.Factory.Create<string>(this, SetSecretType), 628, RenderTypeOptions);
         builder.AddMarkupContent(633, "\r\n                                    ");
-        MudComponentRenderers2.RenderClassBoundValueField<string>(builder, 634, 635, Margin.Dense, 636, AbpLocalizer["Value"], 637, "mt-2", 638, newSecret.Value, 639,
+        MudFieldRenderers.RenderClassTextField<string>(builder, 634, 635, Margin.Dense, 636, AbpLocalizer["Value"], 637, "mt-2", 638, newSecret.Value, 639,
             EventCallback.Factory.Create<string>(this, SetSecretValue));
     }
 
@@ -81,7 +81,7 @@ public partial class ClientManagement : ComponentBase
         // The selected Type is therefore the Item2 value.
         foreach (var item in properties)
         {
-            MudComponentRenderers2.RenderSelectItemWithContent<string>(builder, 629, 630, item.Item2, 631,
+            MudFieldRenderers.RenderSelectItem<string>(builder, 629, 630, item.Item2, 631,
                 itemBuilder => itemBuilder.AddContent(632, item.Item1));
         }
     }
@@ -93,7 +93,7 @@ public partial class ClientManagement : ComponentBase
 
     private void RenderDescriptionAndExpiration2(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderValueChangeField<string>(builder, 645, 646, Margin.Dense, 647, AbpLocalizer["Description"], 648, newSecret.Description, 649,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 645, 646, Margin.Dense, 647, AbpLocalizer["Description"], 648, newSecret.Description, 649,
             EventCallback.Factory.Create<string>(this, SetSecretDescription));
         builder.AddMarkupContent(650, "\r\n                                    ");
         builder.OpenComponent<MudDatePicker>(651);
@@ -224,14 +224,14 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(720, "Class", "mb-2");
         builder.AddAttribute(721, "ChildContent", (RenderFragment)RenderAssignedLabel);
         builder.CloseComponent();
-        // Each chip's close action captures its own itemName, so MoveGrant gets the right item
+        // Each chip's close action captures its own itemName, so the handler gets the right item
         // even though the loop variable changes on each pass.
         foreach (var itemName in assignedItems)
         {
             builder.OpenComponent<MudChip<string>>(723);
-            // False is passed from the assigned list and true from the available list; MoveGrant
-            // decides the direction from that flag.
-            builder.AddComponentParameter(724, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => MoveGrant(itemName, false)));
+            // Closing an assigned chip calls SelectIdentityResource and an available one
+            // DeselectIdentityResource, each moving the item to the other list.
+            builder.AddComponentParameter(724, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => SelectIdentityResource(itemName, false)));
             builder.AddComponentParameter(725, "Color", (Color?)Color.Primary);
             builder.AddAttribute(726, "ChildContent", (RenderFragment)(chip => chip.AddContent(727, itemName)));
             builder.CloseComponent();
@@ -246,11 +246,11 @@ public partial class ClientManagement : ComponentBase
         builder.AddAttribute(734, "ChildContent", (RenderFragment)RenderAvailableLabel);
         builder.CloseComponent();
         // Items listed here come from availableItems. Whether an item can also appear in
-        // assignedItems depends on MoveGrant keeping the two collections apart.
+        // assignedItems depends on those handlers keeping the two collections apart.
         foreach (var itemName in availableItems)
         {
             builder.OpenComponent<MudChip<string>>(736);
-            builder.AddComponentParameter(737, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => MoveGrant(itemName, true)));
+            builder.AddComponentParameter(737, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => DeselectIdentityResource(itemName, false)));
             builder.AddComponentParameter(738, "Color", (Color?)Color.Default);
             builder.AddAttribute(739, "ChildContent", (RenderFragment)(chip => chip.AddContent(740, itemName)));
             builder.CloseComponent();

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using FormRenderers;
+using MudComponentRenderers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -54,7 +54,7 @@ public partial class ClientManagement
         builder.CloseComponent();
         builder.AddMarkupContent(791, FieldSpacing);
 
-        MudComponentRenderers2.RenderClassValueField<string>(builder, 792, 793, Margin.Dense, 794, AbpLocalizer["PairWiseSubjectSalt"].Value, 795, "mt-2", 796, clientModel.PairWiseSubjectSalt, 797,
+        MudFieldRenderers.RenderClassTextField<string>(builder, 792, 793, Margin.Dense, 794, AbpLocalizer["PairWiseSubjectSalt"].Value, 795, "mt-2", 796, clientModel.PairWiseSubjectSalt, 797,
             EventCallback.Factory.Create<string>(this, new Action<string>(SetPairWiseSubjectSalt)));
         builder.AddMarkupContent(798, FieldSpacing);
 
@@ -70,7 +70,7 @@ public partial class ClientManagement
         builder.CloseComponent();
         builder.AddMarkupContent(812, FieldSpacing);
 
-        MudComponentRenderers2.RenderClassValueInputField<string>(builder, 813, 814, Margin.Dense, 815, AbpLocalizer["UserCodeType"].Value, 816, "mt-2", 817, clientModel.UserCodeType, 818,
+        MudFieldRenderers.RenderClassTextField<string>(builder, 813, 814, Margin.Dense, 815, AbpLocalizer["UserCodeType"].Value, 816, "mt-2", 817, clientModel.UserCodeType, 818,
             EventCallback.Factory.Create<string>(this, new Action<string>(SetUserCodeType)));
         builder.AddMarkupContent(819, FieldSpacing);
 
@@ -189,8 +189,8 @@ public partial class ClientManagement
         // empty table.
         if (clientModel.Claims != null && clientModel.Claims.Any())
         {
-            MudComponentRenderers2.RenderTable<ClientClaimDto>(builder, 893, 894, clientModel.Claims, 895, true, 896, 0, 897, true, 898, "mt-2", 899,
-                new RenderFragment(BuildClaimsTableHeader), 909, new RenderFragment<ClientClaimDto>(BuildClaimRow));
+            MudFieldRenderers.RenderClassDenseTable<ClientClaimDto>(builder, 893, 894, clientModel.Claims, 895, true, 896, 0, 897, true, 898, "mt-2", 899,
+                new RenderFragment(BuildClaimsTableHeader), 909, new RenderFragment<ClientClaimDto>(CreateClaimEditContent));
         }
     }
 
@@ -224,7 +224,7 @@ public partial class ClientManagement
 
     private void BuildClaimTypeItem(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderLabeledTextField<string>(builder, 858, 859, Margin.Dense, 860, AbpLocalizer["Type"].Value, 861, claimType, 862,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 858, 859, Margin.Dense, 860, AbpLocalizer["Type"].Value, 861, claimType, 862,
             EventCallback.Factory.Create<string>(this, new Action<string>(SetClaimType)));
     }
 
@@ -239,7 +239,7 @@ public partial class ClientManagement
 
     private void BuildClaimValueItem(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderValueChangeSimpleField<string>(builder, 868, 869, Margin.Dense, 870, AbpLocalizer["Value"].Value, 871, claimValue, 872,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 868, 869, Margin.Dense, 870, AbpLocalizer["Value"].Value, 871, claimValue, 872,
             EventCallback.Factory.Create<string>(this, new Action<string>(SetClaimValue)));
     }
 
@@ -254,9 +254,9 @@ public partial class ClientManagement
         builder.AddComponentParameter(880, "Variant", Variant.Filled);
         builder.AddComponentParameter(881, "Color", Color.Primary);
         builder.AddComponentParameter(882, "Size", Size.Small);
-        // The button's click runs ValidateClient and passes no claim data. The click event
+        // The button's click runs AddClientClaim and passes no claim data. The click event
         // arguments are dropped.
-        builder.AddComponentParameter(883, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ValidateClient)));
+        builder.AddComponentParameter(883, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddClientClaim)));
         builder.AddAttribute(884, "ChildContent", (RenderFragment)BuildAddClaimButtonLabel);
         builder.CloseComponent();
     }

@@ -1,5 +1,5 @@
 using System.Linq;
-using FormRenderers;
+using MudComponentRenderers;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -56,7 +56,7 @@ public partial class ClientManagement
         // treated alike.
         if (clientModel.GrantTypes?.Any() == true)
         {
-            MudComponentRenderers2.RenderRowOnlyTable<string>(builder, 965, 966, clientModel.GrantTypes, 967, true, 968, 0, 969, true, 970, new RenderFragment<string>(RenderGrantTypeRow));
+            MudFieldRenderers.RenderHeaderlessTable<string>(builder, 965, 966, clientModel.GrantTypes, 967, true, 968, 0, 969, true, 970, new RenderFragment<string>(RenderGrantTypeRow));
         }
     }
 
@@ -84,13 +84,13 @@ public partial class ClientManagement
     {
         // The selector's value is selectedGrantType, and changes flow back only through
         // SetSelectedGrantType. This keeps the field and the custom-type check below in step.
-        MudComponentRenderers2.RenderSelectChildContent<string>(builder, 936, 937, Margin.Dense, 938, AbpLocalizer["GrantType"], 939, selectedGrantType, 940, EventCallback.Factory.Create<string>(this, SetSelectedGrantType), 941, new RenderFragment(RenderGrantTypeOptions));
+        MudFieldRenderers.RenderSelect<string>(builder, 936, 937, Margin.Dense, 938, AbpLocalizer["GrantType"], 939, selectedGrantType, 940, EventCallback.Factory.Create<string>(this, SetSelectedGrantType), 941, new RenderFragment(RenderGrantTypeOptions));
 
         // The free-text field shows only while the selected option is exactly "custom". Switching
         // to another option hides it, but customGrantType keeps whatever was typed.
         if (selectedGrantType == "custom")
         {
-            MudComponentRenderers2.RenderClassEventField<string>(builder, 946, 947, Margin.Dense, 948, AbpLocalizer["CustomGrantType"], 949, "mt-2", 950, customGrantType, 951, EventCallback.Factory.Create<string>(this, SetCustomGrantType));
+            MudFieldRenderers.RenderClassTextField<string>(builder, 946, 947, Margin.Dense, 948, AbpLocalizer["CustomGrantType"], 949, "mt-2", 950, customGrantType, 951, EventCallback.Factory.Create<string>(this, SetCustomGrantType));
         }
     }
 
@@ -107,7 +107,7 @@ public partial class ClientManagement
         {
             // Every option reuses the same sequence numbers inside the loop. This works because
             // each option is emitted by the same source position.
-            MudComponentRenderers2.RenderSelectItem<string>(builder, 942, 943, item.Item2, 944, new RenderFragment(option => option.AddContent(945, item.Item1)));
+            MudFieldRenderers.RenderSelectItem<string>(builder, 942, 943, item.Item2, 944, new RenderFragment(option => option.AddContent(945, item.Item1)));
         }
     }
 
@@ -176,7 +176,7 @@ public partial class ClientManagement
         {
             // Each restriction row comes from RenderRestrictionRow. An empty or null list skips
             // the table entirely.
-            MudComponentRenderers2.RenderRowTemplateBareTable<string>(builder, 1012, 1013, clientModel.IdentityProviderRestrictions, 1014, true, 1015, 0, 1016, true, 1017, new RenderFragment<string>(RenderRestrictionRow));
+            MudFieldRenderers.RenderHeaderlessTable<string>(builder, 1012, 1013, clientModel.IdentityProviderRestrictions, 1014, true, 1015, 0, 1016, true, 1017, new RenderFragment<string>(RenderRestrictionRow));
         }
 
         builder.OpenComponent<MudCheckBox<bool>>(1030);
@@ -213,7 +213,7 @@ public partial class ClientManagement
 
     private void RenderRestrictionTextField(RenderTreeBuilder builder)
     {
-        MudComponentRenderers2.RenderValueChangeBoundField<string>(builder, 994, 995, Margin.Dense, 996, AbpLocalizer["Restrictions"], 997, newPropertyValue, 998, EventCallback.Factory.Create<string>(this, SetNewRestriction));
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 994, 995, Margin.Dense, 996, AbpLocalizer["Restrictions"], 997, newPropertyValue, 998, EventCallback.Factory.Create<string>(this, SetNewRestriction));
     }
 
     private void SetNewRestriction(string value)
@@ -227,7 +227,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(1006, "Variant", Variant.Filled);
         builder.AddComponentParameter(1007, "Color", Color.Primary);
         builder.AddComponentParameter(1008, "Size", Size.Small);
-        builder.AddComponentParameter(1009, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddClientProperty));
+        builder.AddComponentParameter(1009, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddProviderName));
         builder.AddAttribute(1010, "ChildContent", (RenderFragment)RenderAddRestrictionLabel);
         builder.CloseComponent();
     }
@@ -281,7 +281,7 @@ public partial class ClientManagement
         {
             // BuildTableHeader2 supplies the column headings and BuildPropertyRow renders each
             // ClientPropertyDto.
-            MudComponentRenderers2.RenderHeaderRowTable<ClientPropertyDto>(builder, 1076, 1077, clientModel.Properties, 1078, true, 1079, 0, 1080, true, 1081, new RenderFragment(BuildTableHeader2), 1091, new RenderFragment<ClientPropertyDto>(BuildPropertyRow));
+            MudFieldRenderers.RenderDenseTable<ClientPropertyDto>(builder, 1076, 1077, clientModel.Properties, 1078, true, 1079, 0, 1080, true, 1081, new RenderFragment(BuildTableHeader2), 1091, new RenderFragment<ClientPropertyDto>(BuildPropertyRow));
         }
     }
 
@@ -315,7 +315,7 @@ public partial class ClientManagement
     {
         // The field shows newProperty.Key and writes edits straight back into that same object.
         // The pending property stays live until the button handler uses it.
-        MudComponentRenderers2.RenderValueFieldBound<string>(builder, 1048, 1049, Margin.Dense, 1050, AbpLocalizer["Key"], 1051, newProperty.Key, 1052, EventCallback.Factory.Create<string>(this, SetNewPropertyKey));
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 1048, 1049, Margin.Dense, 1050, AbpLocalizer["Key"], 1051, newProperty.Key, 1052, EventCallback.Factory.Create<string>(this, SetNewPropertyKey));
     }
 
     private void SetNewPropertyKey(string value)
@@ -326,7 +326,7 @@ public partial class ClientManagement
     private void RenderPropertyValueField(RenderTreeBuilder builder)
     {
         // Same binding as the key field, but for newProperty.Value.
-        MudComponentRenderers2.RenderBoundValueField<string>(builder, 1058, 1059, Margin.Dense, 1060, AbpLocalizer["Value"], 1061, newProperty.Value, 1062, EventCallback.Factory.Create<string>(this, SetNewPropertyValue));
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 1058, 1059, Margin.Dense, 1060, AbpLocalizer["Value"], 1061, newProperty.Value, 1062, EventCallback.Factory.Create<string>(this, SetNewPropertyValue));
     }
 
     private void SetNewPropertyValue(string value)
@@ -340,7 +340,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(1070, "Variant", Variant.Filled);
         builder.AddComponentParameter(1071, "Color", Color.Primary);
         builder.AddComponentParameter(1072, "Size", Size.Small);
-        builder.AddComponentParameter(1073, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveClientProperty));
+        builder.AddComponentParameter(1073, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddClientProperty));
         builder.AddAttribute(1074, "ChildContent", (RenderFragment)RenderAddPropertyLabel);
         builder.CloseComponent();
     }
@@ -349,4 +349,48 @@ public partial class ClientManagement
     {
         builder.AddContent(1075, (string)AbpLocalizer["AddNew"]);
     }
+
+    /// <summary>
+    /// Key, value and an empty cell over the delete buttons, numbered 1082 to 1090 inside the
+    /// range the table call leaves between 1081 and 1091.
+    /// </summary>
+    private void BuildTableHeader2(RenderTreeBuilder builder)
+    {
+        builder.OpenComponent<MudTh>(1082);
+        builder.AddAttribute(1083, "ChildContent", (RenderFragment)(cell => cell.AddContent(1084, (string)AbpLocalizer["Key"])));
+        builder.CloseComponent();
+        builder.AddMarkupContent(1085, "\r\n                                    ");
+        builder.OpenComponent<MudTh>(1086);
+        builder.AddAttribute(1087, "ChildContent", (RenderFragment)(cell => cell.AddContent(1088, (string)AbpLocalizer["Value"])));
+        builder.CloseComponent();
+        builder.AddMarkupContent(1089, "\r\n                                    ");
+        builder.OpenComponent<MudTh>(1090);
+        builder.CloseComponent();
+    }
+
+    /// <summary>
+    /// One property per row: key, value and a delete button that removes it from the model.
+    /// </summary>
+    private RenderFragment BuildPropertyRow(ClientPropertyDto property) => builder =>
+    {
+        builder.OpenComponent<MudTd>(1092);
+        builder.AddAttribute(1093, "ChildContent", (RenderFragment)(cell => cell.AddContent(1094, property.Key)));
+        builder.CloseComponent();
+        builder.AddMarkupContent(1095, "\r\n                                    ");
+        builder.OpenComponent<MudTd>(1096);
+        builder.AddAttribute(1097, "ChildContent", (RenderFragment)(cell => cell.AddContent(1098, property.Value)));
+        builder.CloseComponent();
+        builder.AddMarkupContent(1099, "\r\n                                    ");
+        builder.OpenComponent<MudTd>(1100);
+        builder.AddAttribute(1101, "ChildContent", (RenderFragment)(cell =>
+        {
+            cell.OpenComponent<MudIconButton>(1102);
+            cell.AddComponentParameter(1103, "Icon", Icons.Material.Filled.Delete);
+            cell.AddComponentParameter(1104, "Color", Color.Error);
+            cell.AddComponentParameter(1105, "Size", Size.Small);
+            cell.AddComponentParameter(1106, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { clientModel.Properties.Remove(property); }));
+            cell.CloseComponent();
+        }));
+        builder.CloseComponent();
+    };
 }

@@ -91,7 +91,7 @@ public partial class ClientManagement : ComponentBase
 
     private async Task RefreshClientAsync()
     {
-        await UpdateClient();
+        await Save();
     }
 
     private async Task AddNewClientSecret()

@@ -139,7 +139,7 @@ public partial class ClientManagement : ComponentBase
     /// </summary>
     protected override async Task OnInitializedAsync()
     {
-        await InitializePermissions();
+        await SetPermissionsAsync();
         SetBreadcrumbs();
         AddToolbarButtons();
         // Clients load last, after breadcrumbs and toolbar, so the header is ready even if loading
@@ -174,7 +174,7 @@ public partial class ClientManagement : ComponentBase
     {
         if (canCreateClient)
         {
-            Toolbar.AddButton(AbpLocalizer["CreateANewClient"], OpenCreateClientDialog, Icons.Material.Filled.Add);
+            Toolbar.AddButton(AbpLocalizer["CreateANewClient"], OpenCreateModalAsync, Icons.Material.Filled.Add);
         }
     }
 
@@ -384,7 +384,7 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(8, "Options", new DialogOptions { BackdropClick = false, MaxWidth = MaxWidth.Medium, FullWidth = true });
         builder.AddAttribute(9, "TitleContent", (RenderFragment)BuildCreateHeading);
         builder.AddAttribute(10, "DialogContent", (RenderFragment)BuildCreateForm);
-        builder.AddAttribute(11, "DialogActions", (RenderFragment)BuildCreateFooterButtons);
+        builder.AddAttribute(11, "DialogActions", (RenderFragment)RenderDialogActions);
         // The reference capture is what fills the dialog field; until the first render completes,
         // calling ShowAsync or CloseAsync through it would hit the default value.
         builder.AddComponentReferenceCapture(12, SetDialogReference);
