@@ -19,8 +19,6 @@ using Volo.Abp.IdentityServer.IdentityResource.Dtos;
 namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
 
 [Authorize("IdentityServer.Client")]
-[Route("/identityserver/clients")]
-[Route("/{culture}/identityserver/clients")]
 public partial class ClientManagement : ComponentBase
 {
     private async Task LoadClients()

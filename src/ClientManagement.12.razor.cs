@@ -10,8 +10,6 @@ using Microsoft.AspNetCore.Components;
 namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
 
 [Authorize("IdentityServer.Client")]
-[Route("/identityserver/clients")]
-[Route("/{culture}/identityserver/clients")]
 public partial class ClientManagement : ComponentBase
 {
     /// <summary>
