@@ -1,0 +1,105 @@
+using MudBlazor;
+using Volo.Abp.IdentityServer.ApiScope;
+using Volo.Abp.IdentityServer.ApiScope.Dtos;
+using Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
+using Xunit;
+
+namespace Security.Tests;
+
+public class ApiScopesTests : PageTest
+{
+    private IApiScopeAppService Store => Get<IApiScopeAppService>();
+
+    private ApiScopeWithDetailsDto Stored(string name) => Store.GetAllListAsync().Result.Single(x => x.Name == name);
+
+    private void Create(params string[] names)
+    {
+        Open<ApiScopesManagement>();
+        foreach (var name in names)
+        {
+            Click("CreateANewScope");
+            Set("Name", name);
+            Click("Save");
+        }
+    }
+
+    [Fact]
+    public void S1_BrowseAndSearch()
+    {
+        Create("orders", "billing");
+        Assert.Equal(2, Rows().Count);
+        Search("ORD");
+        Assert.Single(Rows(), r => r.Contains("orders"));
+    }
+
+    [Fact]
+    public void S2_Create()
+    {
+        Open<ApiScopesManagement>();
+        Click("CreateANewScope");
+        Set("Name", "orders");
+        Set("DisplayName", "Orders");
+        Set("Description", "Order API");
+        Check("Required", true);
+        Check("Enabled", false);
+        Check("ShowInDiscoveryDocument", true);
+        Check("Emphasize", true);
+        Tab("Claims");
+        Chip("email");
+        Click("Save");
+        var scope = Stored("orders");
+        Assert.Equal(("Orders", "Order API", true, false, true, true), (scope.DisplayName, scope.Description, scope.Required, scope.Enabled, scope.ShowInDiscoveryDocument, scope.Emphasize));
+        Assert.Equal(["email"], scope.UserClaims.Select(x => x.Type));
+        Assert.Contains("SavedSuccessfully", Shown(Severity.Success));
+        Assert.Contains(Rows(), r => r.Contains("Orders"));
+    }
+
+    [Fact]
+    public void S3_Edit()
+    {
+        Create("orders");
+        RowMenu("orders", "Edit");
+        Set("DisplayName", "Orders");
+        Tab("Claims");
+        Chip("email");
+        Chip("role");
+        Chip("email");
+        Tab("Properties");
+        foreach (var (key, value) in new[] { ("k1", "v1"), ("k2", "v2") })
+        {
+            Set("Key", key);
+            Set("Value", value);
+            Click("AddNew");
+        }
+        RemoveRow("k1");
+        Click("Save");
+        var scope = Stored("orders");
+        Assert.Equal("Orders", scope.DisplayName);
+        Assert.Equal(["role"], scope.UserClaims.Select(x => x.Type));
+        Assert.Equal(["k2=v2"], scope.Properties.Select(x => $"{x.Key}={x.Value}"));
+    }
+
+    [Fact]
+    public void S4_DeleteAfterConfirming()
+    {
+        Create("orders");
+        RowMenu("orders", "Delete");
+        Click("No");
+        Assert.Single(Rows());
+        RowMenu("orders", "Delete");
+        Click("Yes");
+        Assert.Empty(Store.GetAllListAsync().Result);
+        Assert.Empty(Rows());
+    }
+
+    [Fact]
+    public void PropertyAddWarnsOnEmptyFieldsAndSkipsDuplicates()
+    {
+        Create("orders");
+        RowMenu("orders", "Edit");
+        Tab("Properties");
+        AssertAddWarnsThenSkipsDuplicate(("Key", "k1"), ("Value", "v1"));
+        Click("Save");
+        Assert.Single(Stored("orders").Properties);
+    }
+}
