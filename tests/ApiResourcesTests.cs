@@ -67,21 +67,9 @@ public class ApiResourcesTests : PageTest
         Tab("Claims");
         Chip("email");
         Tab("Secrets");
-        foreach (var value in new[] { "s1", "s2" })
-        {
-            Set("Value", value);
-            Set("Description", "d" + value);
-            Click("AddNew");
-        }
-        RemoveRow("s1");
+        AddEachThenRemoveFirst(["Value", "Description"], ["s1", "ds1"], ["s2", "ds2"]);
         Tab("Properties");
-        foreach (var (key, value) in new[] { ("k1", "v1"), ("k2", "v2") })
-        {
-            Set("Key", key);
-            Set("Value", value);
-            Click("AddNew");
-        }
-        RemoveRow("k1");
+        AddEachThenRemoveFirst(["Key", "Value"], ["k1", "v1"], ["k2", "v2"]);
         Click("Save");
         var resource = Stored("orders-api");
         Assert.False(resource.Enabled);
@@ -95,13 +83,8 @@ public class ApiResourcesTests : PageTest
     public void A4_DeleteAfterConfirming()
     {
         Create("orders-api");
-        RowMenu("orders-api", "Delete");
-        Click("No");
-        Assert.Single(Rows());
-        RowMenu("orders-api", "Delete");
-        Click("Yes");
+        DeleteAnsweringNoThenYes("orders-api");
         Assert.Empty(Store.GetAllListAsync().Result);
-        Assert.Empty(Rows());
     }
 
     [Fact]

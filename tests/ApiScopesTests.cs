@@ -65,13 +65,7 @@ public class ApiScopesTests : PageTest
         Chip("role");
         Chip("email");
         Tab("Properties");
-        foreach (var (key, value) in new[] { ("k1", "v1"), ("k2", "v2") })
-        {
-            Set("Key", key);
-            Set("Value", value);
-            Click("AddNew");
-        }
-        RemoveRow("k1");
+        AddEachThenRemoveFirst(["Key", "Value"], ["k1", "v1"], ["k2", "v2"]);
         Click("Save");
         var scope = Stored("orders");
         Assert.Equal("Orders", scope.DisplayName);
@@ -83,13 +77,8 @@ public class ApiScopesTests : PageTest
     public void S4_DeleteAfterConfirming()
     {
         Create("orders");
-        RowMenu("orders", "Delete");
-        Click("No");
-        Assert.Single(Rows());
-        RowMenu("orders", "Delete");
-        Click("Yes");
+        DeleteAnsweringNoThenYes("orders");
         Assert.Empty(Store.GetAllListAsync().Result);
-        Assert.Empty(Rows());
     }
 
     [Fact]

@@ -68,13 +68,7 @@ public class ClientTests : PageTest
         Set("CallbackUrl", "https://spa/cb");
         Set("LogoutUrl", "https://spa/out");
         Tab("Secrets");
-        foreach (var value in new[] { "s1", "s2" })
-        {
-            Set("Value", value);
-            Set("Description", "d" + value);
-            Click("AddNew");
-        }
-        RemoveRow("s1");
+        AddEachThenRemoveFirst(["Value", "Description"], ["s1", "ds1"], ["s2", "ds2"]);
         Tab("IdentityResources");
         Chip("openid");
         Chip("profile");
@@ -112,12 +106,7 @@ public class ClientTests : PageTest
         })
         {
             Tab(tab);
-            foreach (var value in values)
-            {
-                Set(label, value);
-                Click("AddNew");
-            }
-            RemoveRow(values[0]);
+            AddEachThenRemoveFirst([label], [values[0]], [values[1]]);
         }
         Tab("GrantTypes");
         Select("GrantType", "password");
@@ -167,13 +156,8 @@ public class ClientTests : PageTest
     {
         Store.CreateAsync(new CreateClientDto { ClientId = "spa", ClientName = "Spa" });
         Open<ClientManagement>();
-        RowMenu("spa", "Delete");
-        Click("No");
-        Assert.Single(Rows());
-        RowMenu("spa", "Delete");
-        Click("Yes");
+        DeleteAnsweringNoThenYes("spa");
         Assert.Empty(Store.GetListAsync(new GetClientListInput()).Result.Items);
-        Assert.Empty(Rows());
     }
 
     [Fact]

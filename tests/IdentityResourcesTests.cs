@@ -66,13 +66,7 @@ public class IdentityResourcesTests : PageTest
         Tab("Claims");
         Chip("role");
         Tab("Properties");
-        foreach (var (key, value) in new[] { ("k1", "v1"), ("k2", "v2") })
-        {
-            Set("Key", key);
-            Set("Value", value);
-            Click("AddNew");
-        }
-        RemoveRow("k1");
+        AddEachThenRemoveFirst(["Key", "Value"], ["k1", "v1"], ["k2", "v2"]);
         Click("Save");
         var resource = Stored("profile");
         Assert.Equal("Profile", resource.DisplayName);
@@ -84,13 +78,8 @@ public class IdentityResourcesTests : PageTest
     public void I4_DeleteAfterConfirming()
     {
         Create("profile");
-        RowMenu("profile", "Delete");
-        Click("No");
-        Assert.Single(Rows());
-        RowMenu("profile", "Delete");
-        Click("Yes");
+        DeleteAnsweringNoThenYes("profile");
         Assert.Empty(Store.GetAllListAsync().Result);
-        Assert.Empty(Rows());
     }
 
     [Fact]

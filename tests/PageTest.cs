@@ -108,6 +108,28 @@ public abstract class PageTest : BunitContext, IAsyncLifetime
     protected void RemoveRow(string rowText) =>
         Act(Dialogs, r => r.TextContent.Contains(rowText), r => r.QuerySelector("button")!.Click(), ".mud-table-body tr");
 
+    /// <summary>On the open tab, adds each entry with AddNew, then removes the first one's row again.</summary>
+    protected void AddEachThenRemoveFirst(string[] labels, params string[][] entries)
+    {
+        foreach (var entry in entries)
+        {
+            for (var i = 0; i < labels.Length; i++) Set(labels[i], entry[i]);
+            Click("AddNew");
+        }
+        RemoveRow(entries[0][0]);
+    }
+
+    /// <summary>Deletes from the row menu: "No" keeps the row, "Yes" removes it.</summary>
+    protected void DeleteAnsweringNoThenYes(string rowText)
+    {
+        RowMenu(rowText, "Delete");
+        Click("No");
+        Assert.Single(Rows());
+        RowMenu(rowText, "Delete");
+        Click("Yes");
+        Assert.Empty(Rows());
+    }
+
     /// <summary>
     /// On the open tab: AddNew with empty fields warns and adds nothing, as does AddNew with any one
     /// field alone filled; the full entry is added once, and a second time is skipped.
