@@ -1,5 +1,5 @@
-// Stand-in for the string extension IsNullOrEmpty() of the package behind Volo.Abp.Core, which is
-// not used here (see README).
+// Stand-in for the string extension IsNullOrEmpty() of the package behind Volo.Abp.Core, which no
+// registry here serves.
 namespace System
 {
     public static class StringExtensions
