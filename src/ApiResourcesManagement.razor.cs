@@ -125,7 +125,7 @@ public class ApiResourcesManagement : ComponentBase
         {
             // The search runs only when Enter is pressed. Typing just updates Filter, and the next
             // reload picks it up.
-            MudTable?.ReloadServerData();
+            return MudTable?.ReloadServerData() ?? Task.CompletedTask;
         }
         
         return Task.CompletedTask;

@@ -107,7 +107,7 @@ public class ApiScopesManagement : ComponentBase
         // callback.
         if (obj.Key == "Enter")
         {
-            _apiScopesTable?.ReloadServerData();
+            return _apiScopesTable?.ReloadServerData() ?? Task.CompletedTask;
         }
         return Task.CompletedTask;
     }

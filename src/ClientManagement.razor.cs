@@ -157,7 +157,7 @@ public partial class ClientManagement : ComponentBase
         // not use it.
         if (args.Key == "Enter" && clientTable is not null)
         {
-            clientTable.ReloadServerData();
+            return clientTable.ReloadServerData();
         }
 
         return Task.CompletedTask;

@@ -119,7 +119,7 @@ public class IdentityResourcesManagement : ComponentBase
         {
             // table is null until the reference capture has run, so the reload is skipped before
             // the first render.
-            table?.ReloadServerData();
+            return table?.ReloadServerData() ?? Task.CompletedTask;
         }
 
         return Task.CompletedTask;
