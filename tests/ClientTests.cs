@@ -183,6 +183,7 @@ public class ClientTests : PageTest
         Tab("Secrets");
         AssertAddWarnsThenSkipsDuplicate(("Value", "s0"), ("Description", "d0"));
         Click("Cancel");
+        Assert.Empty(Dialogs.FindAll(".mud-dialog"));
         RowMenu("spa", "Edit");
         Tab("Secrets");
         AssertAddWarnsThenSkipsDuplicate(("Value", "s1"), ("Description", "d1"));
