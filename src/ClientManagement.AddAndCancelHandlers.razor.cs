@@ -191,27 +191,27 @@ public partial class ClientManagement : ComponentBase
         }
     }
 
-    private async Task HandleClientDialogAsync()
+    private async Task CancelCreateDialogAsync()
     {
         // Nothing to close when the dialog reference is not set yet.
-        if (clientDialog is null)
+        if (createDialog is null)
         {
             return;
         }
 
         // InvokeAsync runs the close on the component's dispatcher, so it is ordered with
         // rendering.
-        await InvokeAsync(CloseEntityDialog);
+        await InvokeAsync(CloseCreateDialogOnCancel);
     }
 
-    private async Task HandleCreateDialogAsync()
+    private async Task CancelEditDialogAsync()
     {
-        if (createDialog is null)
+        if (editDialog is null)
         {
             return;
         }
 
-        // Closing goes through CloseDialogAfterSave instead of CloseEntityDialog.
-        await InvokeAsync(CloseDialogAfterSave);
+        // Closing goes through CloseEditDialogOnCancel instead of CloseCreateDialogOnCancel.
+        await InvokeAsync(CloseEditDialogOnCancel);
     }
 }

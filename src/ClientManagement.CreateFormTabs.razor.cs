@@ -16,9 +16,9 @@ public partial class ClientManagement
     /// This receives the component reference for the form. The cast throws InvalidCastException if
     /// anything other than a MudForm is passed in.
     /// </summary>
-    private void SetForm(object obj)
+    private void SetCreateFormReference(object obj)
     {
-        clientForm = (MudForm)obj;
+        createForm = (MudForm)obj;
     }
 
     /// <summary>

@@ -14,10 +14,10 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
         /// constant for its position. Reusing or reordering one across builds makes the renderer
         /// rebuild or mismatch the elements.
         /// </summary>
-        private void RenderDialogActions(RenderTreeBuilder builder)
+        private void RenderCreateDialogActions(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudButton>(329);
-            builder.AddComponentParameter(330, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleClientDialogAsync));
+            builder.AddComponentParameter(330, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CancelCreateDialogAsync));
             builder.AddAttribute(331, "ChildContent", new RenderFragment(RenderCancelLabel));
             builder.CloseComponent();
             // This whitespace markup keeps the same spacing between the two buttons as the markup
@@ -46,13 +46,13 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
         }
 
         /// <summary>
-        /// The edit dialog's buttons, laid out like RenderDialogActions: Cancel closes the dialog,
-        /// Save updates the client.
+        /// The edit dialog's buttons, laid out like RenderCreateDialogActions: Cancel closes the
+        /// dialog, Save updates the client.
         /// </summary>
-        private void BuildFooterButtons(RenderTreeBuilder builder)
+        private void RenderEditDialogActions(RenderTreeBuilder builder)
         {
             builder.OpenComponent<MudButton>(1108);
-            builder.AddComponentParameter(1109, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleCreateDialogAsync));
+            builder.AddComponentParameter(1109, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CancelEditDialogAsync));
             builder.AddAttribute(1110, "ChildContent", new RenderFragment(RenderCancelLabel));
             builder.CloseComponent();
             builder.AddMarkupContent(1111, "\r\n        ");
@@ -66,21 +66,21 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
 
         /// <summary>
         /// Called by the reference-capture frame of the dialog. It runs after render, so
-        /// clientDialog is unset during the first render pass.
+        /// createDialog is unset during the first render pass.
         /// </summary>
-        private void SetDialogReference(object value)
-        {
-            clientDialog = (MudDialog)value;
-        }
-
-        private void SetDialogReference2(object value)
+        private void SetCreateDialogReference(object value)
         {
             createDialog = (MudDialog)value;
         }
 
-        private void SetFormReference(object value)
+        private void SetEditDialogReference(object value)
         {
-            mudForm = (MudForm)value;
+            editDialog = (MudDialog)value;
+        }
+
+        private void SetEditFormReference(object value)
+        {
+            editForm = (MudForm)value;
         }
 
         private void SetPermissionModalReference(object value)
@@ -105,7 +105,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
         /// Every field renderer below reads clientModel without a null check. This guard is the
         /// only thing keeping them from dereferencing null, so the form must stay inside it.
         /// </summary>
-        private void RenderClientForm(RenderTreeBuilder builder)
+        private void RenderEditForm(RenderTreeBuilder builder)
         {
             if (clientModel != null)
             {
@@ -114,7 +114,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
                 builder.AddAttribute(353, "ChildContent", new RenderFragment(RenderTabs));
                 // The capture sequence number is outside the surrounding range. That is allowed,
                 // because numbers only need to be stable, not contiguous.
-                builder.AddComponentReferenceCapture(1107, SetFormReference);
+                builder.AddComponentReferenceCapture(1107, SetEditFormReference);
                 builder.CloseComponent();
             }
         }

@@ -106,9 +106,9 @@ public partial class ClientManagement
             apiResourceScopes[resource.Name] = resource.Scopes.Select(x => x.Scope).Intersect(allScopes).ToList();
         }
 
-        if (createDialog != null)
+        if (editDialog != null)
         {
-            await InvokeAsync(() => createDialog.ShowAsync());
+            await InvokeAsync(() => editDialog.ShowAsync());
         }
     }
 
@@ -131,10 +131,10 @@ public partial class ClientManagement
 
         // Validation only runs when the form is rendered; without a form the client is saved
         // unvalidated.
-        if (clientForm != null)
+        if (createForm != null)
         {
-            await clientForm.ValidateAsync();
-            if (!clientForm.IsValid)
+            await createForm.ValidateAsync();
+            if (!createForm.IsValid)
             {
                 return;
             }
@@ -149,9 +149,9 @@ public partial class ClientManagement
         // If this call throws, the success message, dialog close and reload are skipped.
         await ClientAppService.CreateAsync(createClient);
         await UiMessageService.Success(AbpLocalizer["SavedSuccessfully"]);
-        if (clientDialog != null)
+        if (createDialog != null)
         {
-            await InvokeAsync(CloseClientDialog);
+            await InvokeAsync(CloseCreateDialog);
         }
 
         if (clientTable != null)

@@ -83,8 +83,8 @@ public partial class ClientManagement : ComponentBase
             identityResourceScopes[item.Name] = new List<string>();
         }
         
-        if (clientDialog != null)
-            await InvokeAsync(ShowClientDialog);
+        if (createDialog != null)
+            await InvokeAsync(ShowCreateDialog);
     }
 
     protected virtual async Task DeleteClientAsync(ClientWithDetailsDto dto)
@@ -105,7 +105,7 @@ public partial class ClientManagement : ComponentBase
             // The table reloads only after a confirmed delete, and only once the table reference
             // is bound.
             if (clientTable != null)
-                await InvokeAsync(ReloadAfterSecretChange);
+                await InvokeAsync(ReloadClientsAfterDelete);
         }
     }
 }

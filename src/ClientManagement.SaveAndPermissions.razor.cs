@@ -25,11 +25,11 @@ public partial class ClientManagement : ComponentBase
         }
 
         // Without a form reference validation is skipped and the save goes ahead unchecked.
-        if (mudForm != null)
+        if (editForm != null)
         {
-            await mudForm.ValidateAsync();
+            await editForm.ValidateAsync();
             // An invalid form stops the save so the user can correct the fields.
-            if (!mudForm.IsValid)
+            if (!editForm.IsValid)
             {
                 return;
             }
@@ -83,15 +83,15 @@ public partial class ClientManagement : ComponentBase
         // clientModel was loaded from.
         await ClientAppService.UpdateAsync(selectedClientId, updateInput);
         await UiMessageService.Success(AbpLocalizer["SavedSuccessfully"]);
-        if (createDialog != null)
+        if (editDialog != null)
         {
             // The dialog closes only after the update and the success message have completed.
-            await InvokeAsync(CloseCreateDialog);
+            await InvokeAsync(CloseEditDialog);
         }
 
         if (clientTable != null)
         {
-            await InvokeAsync(ReloadClientsAfterCreate);
+            await InvokeAsync(ReloadClientsAfterUpdate);
         }
     }
 

@@ -22,9 +22,9 @@ public partial class ClientManagement
         await clientTable.ReloadServerData();
     }
 
-    private async Task CloseEntityDialog()
+    private async Task CloseCreateDialogOnCancel()
     {
-        await clientDialog.CloseAsync();
+        await createDialog.CloseAsync();
     }
 
     /// <summary>
@@ -34,22 +34,22 @@ public partial class ClientManagement
     /// </summary>
     private bool IsSelectedSecret(ClientSecretDto r) => r.Type == clientSecret!.Type && r.Value == clientSecret.Value;
 
-    private async Task CloseCreateDialog()
+    private async Task CloseEditDialog()
     {
-        await createDialog.CloseAsync();
+        await editDialog.CloseAsync();
     }
 
-    private async Task ReloadClientsAfterCreate()
+    private async Task ReloadClientsAfterUpdate()
     {
         await clientTable.ReloadServerData();
     }
 
-    private async Task CloseDialogAfterSave()
+    private async Task CloseEditDialogOnCancel()
     {
-        await createDialog.CloseAsync();
+        await editDialog.CloseAsync();
     }
 
-    private async Task ReloadAfterSecretChange()
+    private async Task ReloadClientsAfterDelete()
     {
         await clientTable.ReloadServerData();
     }
@@ -259,9 +259,9 @@ public partial class ClientManagement
             builder.AddComponentParameter(96, "Class", "pa-2");
             builder.AddAttribute(97, "ChildContent", (RenderFragment)BuildCreateTabs);
             // The reference capture uses its own sequence number outside the tab range so the form
-            // reference stays stable; SetForm is what gives later code the form instance for
-            // validation.
-            builder.AddComponentReferenceCapture(327, SetForm);
+            // reference stays stable; SetCreateFormReference is what gives later code the form
+            // instance for validation.
+            builder.AddComponentReferenceCapture(327, SetCreateFormReference);
             builder.CloseComponent();
         }
     }

@@ -49,10 +49,10 @@ public partial class ClientManagement : ComponentBase
     protected PageToolbar Toolbar { get; } = new PageToolbar();
 
     private MudTable<ClientWithDetailsDto> clientTable = default!;
-    private MudDialog clientDialog = default!;
     private MudDialog createDialog = default!;
-    private MudForm clientForm = default!;
-    private MudForm mudForm = default!;
+    private MudDialog editDialog = default!;
+    private MudForm createForm = default!;
+    private MudForm editForm = default!;
     private PermissionManagementModal permissionModal = default!;
     private readonly List<ClientWithDetailsDto> clients = [];
 
@@ -178,14 +178,14 @@ public partial class ClientManagement : ComponentBase
         }
     }
 
-    private Task ShowClientDialog()
+    private Task ShowCreateDialog()
     {
-        return clientDialog.ShowAsync();
+        return createDialog.ShowAsync();
     }
 
-    private Task CloseClientDialog()
+    private Task CloseCreateDialog()
     {
-        return clientDialog.CloseAsync();
+        return createDialog.CloseAsync();
     }
 
     /// <summary>
@@ -384,19 +384,19 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(8, "Options", new DialogOptions { BackdropClick = false, MaxWidth = MaxWidth.Medium, FullWidth = true });
         builder.AddAttribute(9, "TitleContent", (RenderFragment)BuildCreateHeading);
         builder.AddAttribute(10, "DialogContent", (RenderFragment)BuildCreateForm);
-        builder.AddAttribute(11, "DialogActions", (RenderFragment)RenderDialogActions);
+        builder.AddAttribute(11, "DialogActions", (RenderFragment)RenderCreateDialogActions);
         // The reference capture is what fills the dialog field; until the first render completes,
         // calling ShowAsync or CloseAsync through it would hit the default value.
-        builder.AddComponentReferenceCapture(12, SetDialogReference);
+        builder.AddComponentReferenceCapture(12, SetCreateDialogReference);
         builder.CloseComponent();
 
         builder.OpenComponent<MudDialog>(13);
         builder.AddComponentParameter(14, "DefaultFocus", (DefaultFocus?)DefaultFocus.None);
         builder.AddComponentParameter(15, "Options", new DialogOptions { BackdropClick = false, MaxWidth = MaxWidth.Large, FullWidth = true });
         builder.AddAttribute(16, "TitleContent", (RenderFragment)RenderTitle);
-        builder.AddAttribute(17, "DialogContent", (RenderFragment)RenderClientForm);
-        builder.AddAttribute(18, "DialogActions", (RenderFragment)BuildFooterButtons);
-        builder.AddComponentReferenceCapture(19, SetDialogReference2);
+        builder.AddAttribute(17, "DialogContent", (RenderFragment)RenderEditForm);
+        builder.AddAttribute(18, "DialogActions", (RenderFragment)RenderEditDialogActions);
+        builder.AddComponentReferenceCapture(19, SetEditDialogReference);
         builder.CloseComponent();
 
         builder.OpenComponent<PermissionManagementModal>(20);
