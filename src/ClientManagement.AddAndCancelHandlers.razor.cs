@@ -77,11 +77,11 @@ public partial class ClientManagement : ComponentBase
                 Expiration = expiration
             });
 
-            // The input is reset to the first entry's Item2 as the default type, so properties
+            // The input is reset to the first entry's Value as the default type, so secretTypes
             // must hold at least one entry or First throws.
             clientSecret = new ClientSecretDto
             {
-                Type = properties.First().Item2
+                Type = secretTypes.First().Value
             };
             expiration = null;
         }
@@ -120,15 +120,15 @@ public partial class ClientManagement : ComponentBase
                 Type = newSecret.Type,
                 Value = newSecret.Value,
                 Description = newSecret.Description,
-                Expiration = createdDate
+                Expiration = newSecretExpiration
             });
 
             newSecret = new ClientSecretDto
             {
-                Type = properties.First().Item2
+                Type = secretTypes.First().Value
             };
-            // createdDate is cleared so the next secret starts with no expiration.
-            createdDate = null;
+            // newSecretExpiration is cleared so the next secret starts with no expiration.
+            newSecretExpiration = null;
         }
     }
 
@@ -175,7 +175,7 @@ public partial class ClientManagement : ComponentBase
             return;
         }
 
-        if (string.IsNullOrWhiteSpace(newPropertyValue))
+        if (string.IsNullOrWhiteSpace(newRestriction))
         {
             await UiMessageService.Warn(AbpLocalizer["MissingRequiredField", AbpLocalizer["Restrictions"].Value]);
             return;
@@ -184,10 +184,10 @@ public partial class ClientManagement : ComponentBase
         clientModel.IdentityProviderRestrictions ??= new List<string>();
         // Contains compares the exact string, so names differing only in case or spaces are both
         // kept.
-        if (clientModel.IdentityProviderRestrictions.Contains(newPropertyValue) == false)
+        if (clientModel.IdentityProviderRestrictions.Contains(newRestriction) == false)
         {
-            clientModel.IdentityProviderRestrictions.Add(newPropertyValue);
-            newPropertyValue = string.Empty;
+            clientModel.IdentityProviderRestrictions.Add(newRestriction);
+            newRestriction = string.Empty;
         }
     }
 

@@ -122,7 +122,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(2, "Label", (string)AbpLocalizer["Type"]);
         builder.AddComponentParameter(3, "Value", clientSecret.Type);
         builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string>(this, SetSecretType2));
-        builder.AddAttribute(5, "ChildContent", new RenderFragment(RenderPropertyItems));
+        builder.AddAttribute(5, "ChildContent", new RenderFragment(RenderSecretTypeItems));
         builder.CloseComponent();
 
         builder.OpenComponent<MudTextField<string>>(6);
@@ -139,17 +139,17 @@ public partial class ClientManagement
         clientSecret.Type = value;
     }
 
-    private void RenderPropertyItems(RenderTreeBuilder builder)
+    private void RenderSecretTypeItems(RenderTreeBuilder builder)
     {
-        // Each tuple's Item1 is the visible label and Item2 is the value written to
+        // Each tuple's Name is the visible label and Value is the value written to
         // clientSecret.Type. The single sequence number inside the loop matches items by position.
-        foreach (var property in properties)
+        foreach (var secretType in secretTypes)
         {
             builder.OpenComponent<MudSelectItem<string>>(0);
-            builder.AddComponentParameter(1, "Value", property.Item2);
+            builder.AddComponentParameter(1, "Value", secretType.Value);
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(itemBuilder =>
             {
-                itemBuilder.AddContent(0, property.Item1);
+                itemBuilder.AddContent(0, secretType.Name);
             }));
             builder.CloseComponent();
         }
@@ -307,16 +307,16 @@ public partial class ClientManagement
         // Every chip in this loop shares sequence number 4. Blazor then matches chips by position,
         // so moving a name between lists re-pairs the remaining chips rather than keeping their
         // identity.
-        foreach (var itemName in assignedRoles)
+        foreach (var itemName in createAssignedIdentityResources)
         {
             builder.OpenComponent<MudChip<string>>(4);
             // The foreach variable is new on each iteration, so each handler moves only its own
-            // role name. Closing a chip moves the name into the other list, and the re-render that
+            // resource name. Closing a chip moves the name into the other list, and the re-render that
             // follows redraws both lists.
             builder.AddComponentParameter(5, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () =>
             {
-                assignedRoles.Remove(itemName);
-                availableRoles.Add(itemName);
+                createAssignedIdentityResources.Remove(itemName);
+                createAvailableIdentityResources.Add(itemName);
             }));
             builder.AddComponentParameter(6, "Color", (Color?)Color.Primary);
             builder.AddAttribute(7, "ChildContent", (RenderFragment)(chipBuilder =>
@@ -336,15 +336,15 @@ public partial class ClientManagement
         builder.AddAttribute(13, "ChildContent", new RenderFragment(RenderAvailableText));
         builder.CloseComponent();
 
-        // This is the mirror of the assigned loop. Closing an available chip assigns the role.
+        // This is the mirror of the assigned loop. Closing an available chip assigns the resource.
         // Neither list checks for duplicates before Add.
-        foreach (var itemName in availableRoles)
+        foreach (var itemName in createAvailableIdentityResources)
         {
             builder.OpenComponent<MudChip<string>>(14);
             builder.AddComponentParameter(15, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () =>
             {
-                availableRoles.Remove(itemName);
-                assignedRoles.Add(itemName);
+                createAvailableIdentityResources.Remove(itemName);
+                createAssignedIdentityResources.Add(itemName);
             }));
             builder.AddComponentParameter(16, "Color", (Color?)Color.Default);
             builder.AddAttribute(17, "ChildContent", (RenderFragment)(chipBuilder =>
@@ -373,14 +373,14 @@ public partial class ClientManagement
         builder.AddAttribute(3, "ChildContent", new RenderFragment(RenderApiAssignedText));
         builder.CloseComponent();
 
-        // A resource counts as assigned only when identityResourceScopes has an entry under its
+        // A resource counts as assigned only when createApiResourceScopes has an entry under its
         // Name and that entry holds at least one scope. A key with an empty collection counts as
         // available.
         foreach (var apiResource in apiResources)
         {
             // The ContainsKey test has to run first, because the indexer would throw for a name
             // with no entry.
-            if (identityResourceScopes.ContainsKey(apiResource.Name) && identityResourceScopes[apiResource.Name].Any())
+            if (createApiResourceScopes.ContainsKey(apiResource.Name) && createApiResourceScopes[apiResource.Name].Any())
             {
                 builder.OpenComponent<MudChip<string>>(4);
                 builder.AddComponentParameter(5, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () =>
@@ -413,7 +413,7 @@ public partial class ClientManagement
         {
             // This condition is the exact negation of the assigned test, so every resource in
             // apiResources appears in exactly one of the two lists.
-            if (!identityResourceScopes.ContainsKey(apiResource.Name) || !identityResourceScopes[apiResource.Name].Any())
+            if (!createApiResourceScopes.ContainsKey(apiResource.Name) || !createApiResourceScopes[apiResource.Name].Any())
             {
                 builder.OpenComponent<MudChip<string>>(14);
                 builder.AddComponentParameter(15, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () =>

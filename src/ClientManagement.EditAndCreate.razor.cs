@@ -73,18 +73,18 @@ public partial class ClientManagement
         // Resets the per-field inputs so text typed while editing a previous client does not carry
         // over.
         newSecret = new ClientSecretDto() { Type = "SharedSecret" };
-        createdDate = null;
-        frontChannelLogoutUriInput = string.Empty;
-        backChannelLogoutUriInput = string.Empty;
+        newSecretExpiration = null;
+        redirectUriInput = string.Empty;
+        postLogoutRedirectUriInput = string.Empty;
         corsOriginInput = string.Empty;
         claimType = string.Empty;
         claimValue = string.Empty;
         selectedGrantType = "authorization_code";
         customGrantType = string.Empty;
-        newPropertyValue = string.Empty;
+        newRestriction = string.Empty;
         newProperty = new ClientPropertyDto();
 
-        // Runs before the scope partition below, which works on the availableItems and
+        // Runs before the scope partition below, which works on the availableIdentityResources and
         // apiResources lists.
         await LoadClients();
 
@@ -92,12 +92,12 @@ public partial class ClientManagement
         // every API resource maps to an empty list.
         var allScopes = editingDto.AllowedScopes?.Select(x => x.Scope).ToHashSet() ?? new HashSet<string>();
         // Partition scopes from cached all scopes
-        assignedItems.Clear();
-        // Order matters: assigned scopes are taken from availableItems before they are removed, so
-        // each scope ends up in exactly one of the two lists. Scopes the client has that are not
-        // in availableItems are not shown as assigned.
-        assignedItems.AddRange(availableItems.Where(x => allScopes.Contains(x)));
-        availableItems.RemoveAll(x => allScopes.Contains(x));
+        assignedIdentityResources.Clear();
+        // Order matters: assigned scopes are taken from availableIdentityResources before they are
+        // removed, so each scope ends up in exactly one of the two lists. Scopes the client has
+        // that are not in availableIdentityResources are not shown as assigned.
+        assignedIdentityResources.AddRange(availableIdentityResources.Where(x => allScopes.Contains(x)));
+        availableIdentityResources.RemoveAll(x => allScopes.Contains(x));
         apiResourceScopes.Clear();
         foreach (var resource in apiResources)
         {
@@ -142,8 +142,8 @@ public partial class ClientManagement
 
         // Saved scopes are the assigned ones plus every identity resource scope selected,
         // concatenated without removing duplicates.
-        var scopes = assignedRoles.ToList();
-        scopes.AddRange(identityResourceScopes.SelectMany(x => x.Value));
+        var scopes = createAssignedIdentityResources.ToList();
+        scopes.AddRange(createApiResourceScopes.SelectMany(x => x.Value));
         createClient.Scopes = scopes.ToArray();
         createClient.Secrets = secrets.ToArray();
         // If this call throws, the success message, dialog close and reload are skipped.

@@ -101,13 +101,13 @@ public partial class ClientManagement
 
     private void RenderGrantTypeOptions(RenderTreeBuilder builder)
     {
-        // Each option pair shows Item1 as its label and stores Item2 as its value. Selection and
-        // the "custom" check therefore compare against Item2.
+        // Each option pair shows Name as its label and stores Value as its value. Selection and
+        // the "custom" check therefore compare against Value.
         foreach (var item in grantTypeOptions)
         {
             // Every option reuses the same sequence numbers inside the loop. This works because
             // each option is emitted by the same source position.
-            MudFieldRenderers.RenderSelectItem<string>(builder, 942, 943, item.Item2, 944, new RenderFragment(option => option.AddContent(945, item.Item1)));
+            MudFieldRenderers.RenderSelectItem<string>(builder, 942, 943, item.Value, 944, new RenderFragment(option => option.AddContent(945, item.Name)));
         }
     }
 
@@ -213,12 +213,12 @@ public partial class ClientManagement
 
     private void RenderRestrictionTextField(RenderTreeBuilder builder)
     {
-        MudFieldRenderers.RenderLabeledTextField<string>(builder, 994, 995, Margin.Dense, 996, AbpLocalizer["Restrictions"], 997, newPropertyValue, 998, EventCallback.Factory.Create<string>(this, SetNewRestriction));
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 994, 995, Margin.Dense, 996, AbpLocalizer["Restrictions"], 997, newRestriction, 998, EventCallback.Factory.Create<string>(this, SetNewRestriction));
     }
 
     private void SetNewRestriction(string value)
     {
-        newPropertyValue = value;
+        newRestriction = value;
     }
 
     private void RenderAddRestrictionButton(RenderTreeBuilder builder)

@@ -33,7 +33,7 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(662, "Color", Color.Primary);
         builder.AddComponentParameter(663, "Size", Size.Small);
         // The button's click is wired to AddNewClientSecret; the fields above only write into
-        // newSecret and createdDate.
+        // newSecret and newSecretExpiration.
         builder.AddComponentParameter(664, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddNewClientSecret)));
         builder.AddAttribute(665, "ChildContent", (RenderFragment)RenderAddNewLabel);
         builder.CloseComponent();
@@ -77,12 +77,12 @@ public partial class ClientManagement : ComponentBase
 
     private void RenderTypeOptions(RenderTreeBuilder builder)
     {
-        // Each entry in properties gives the stored value in Item2 and the shown label in Item1.
-        // The selected Type is therefore the Item2 value.
-        foreach (var item in properties)
+        // Each entry in secretTypes gives the stored value in Value and the shown label in Name.
+        // The selected Type is therefore the Value.
+        foreach (var item in secretTypes)
         {
-            MudFieldRenderers.RenderSelectItem<string>(builder, 629, 630, item.Item2, 631,
-                itemBuilder => itemBuilder.AddContent(632, item.Item1));
+            MudFieldRenderers.RenderSelectItem<string>(builder, 629, 630, item.Value, 631,
+                itemBuilder => itemBuilder.AddContent(632, item.Name));
         }
     }
 
@@ -100,9 +100,9 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(652, "Margin", Margin.Dense);
         builder.AddComponentParameter(653, "Label", (string)AbpLocalizer["Expiration"]);
         builder.AddComponentParameter(654, "Class", "mt-2");
-        // The picker shows createdDate, not a field on newSecret. The chosen expiry stays in
-        // createdDate until other code copies it over.
-        builder.AddComponentParameter(655, "Date", createdDate);
+        // The picker shows newSecretExpiration, not a field on newSecret. The chosen expiry stays
+        // in newSecretExpiration until other code copies it over.
+        builder.AddComponentParameter(655, "Date", newSecretExpiration);
         builder.AddComponentParameter(656, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, SetExpiration2));
         builder.CloseComponent();
     }
@@ -117,7 +117,7 @@ public partial class ClientManagement : ComponentBase
     /// </summary>
     private void SetExpiration2(DateTime? value)
     {
-        createdDate = value;
+        newSecretExpiration = value;
     }
 
     private void RenderAddNewLabel(RenderTreeBuilder builder)
@@ -226,12 +226,12 @@ public partial class ClientManagement : ComponentBase
         builder.CloseComponent();
         // Each chip's close action captures its own itemName, so the handler gets the right item
         // even though the loop variable changes on each pass.
-        foreach (var itemName in assignedItems)
+        foreach (var itemName in assignedIdentityResources)
         {
             builder.OpenComponent<MudChip<string>>(723);
-            // Closing an assigned chip calls SelectIdentityResource and an available one
-            // DeselectIdentityResource, each moving the item to the other list.
-            builder.AddComponentParameter(724, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => SelectIdentityResource(itemName, false)));
+            // Closing an assigned chip calls UnassignIdentityResource and an available one
+            // AssignIdentityResource, each moving the item to the other list.
+            builder.AddComponentParameter(724, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => UnassignIdentityResource(itemName, false)));
             builder.AddComponentParameter(725, "Color", (Color?)Color.Primary);
             builder.AddAttribute(726, "ChildContent", (RenderFragment)(chip => chip.AddContent(727, itemName)));
             builder.CloseComponent();
@@ -245,12 +245,13 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(733, "Class", "mb-2");
         builder.AddAttribute(734, "ChildContent", (RenderFragment)RenderAvailableLabel);
         builder.CloseComponent();
-        // Items listed here come from availableItems. Whether an item can also appear in
-        // assignedItems depends on those handlers keeping the two collections apart.
-        foreach (var itemName in availableItems)
+        // Items listed here come from availableIdentityResources. Whether an item can also appear
+        // in assignedIdentityResources depends on those handlers keeping the two collections
+        // apart.
+        foreach (var itemName in availableIdentityResources)
         {
             builder.OpenComponent<MudChip<string>>(736);
-            builder.AddComponentParameter(737, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => DeselectIdentityResource(itemName, false)));
+            builder.AddComponentParameter(737, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => AssignIdentityResource(itemName, false)));
             builder.AddComponentParameter(738, "Color", (Color?)Color.Default);
             builder.AddAttribute(739, "ChildContent", (RenderFragment)(chip => chip.AddContent(740, itemName)));
             builder.CloseComponent();

@@ -110,13 +110,13 @@ public partial class ClientManagement : ComponentBase
 
     private void RenderRedirectUriField(RenderTreeBuilder builder)
     {
-        MudFieldRenderers.RenderLabeledTextField<string>(builder, 471, 472, Margin.Dense, 473, AbpLocalizer["Uri"], 474, frontChannelLogoutUriInput, 475,
-            EventCallback.Factory.Create<string>(this, UpdateFrontChannelLogoutUriInput));
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 471, 472, Margin.Dense, 473, AbpLocalizer["Uri"], 474, redirectUriInput, 475,
+            EventCallback.Factory.Create<string>(this, UpdateRedirectUriInput));
     }
 
-    private void UpdateFrontChannelLogoutUriInput(string val)
+    private void UpdateRedirectUriInput(string val)
     {
-        frontChannelLogoutUriInput = val;
+        redirectUriInput = val;
     }
 
     private void RenderAddRedirectUriButton(RenderTreeBuilder builder)
@@ -225,13 +225,13 @@ public partial class ClientManagement : ComponentBase
 
     private void RenderPostLogoutUriField(RenderTreeBuilder builder)
     {
-        MudFieldRenderers.RenderLabeledTextField<string>(builder, 518, 519, Margin.Dense, 520, AbpLocalizer["Uri"], 521, backChannelLogoutUriInput, 522,
-            EventCallback.Factory.Create<string>(this, UpdateBackChannelLogoutUriInput));
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 518, 519, Margin.Dense, 520, AbpLocalizer["Uri"], 521, postLogoutRedirectUriInput, 522,
+            EventCallback.Factory.Create<string>(this, UpdatePostLogoutRedirectUriInput));
     }
 
-    private void UpdateBackChannelLogoutUriInput(string val)
+    private void UpdatePostLogoutRedirectUriInput(string val)
     {
-        backChannelLogoutUriInput = val;
+        postLogoutRedirectUriInput = val;
     }
 
     private void RenderPostLogoutAddButton(RenderTreeBuilder builder)

@@ -23,14 +23,14 @@ public partial class ClientManagement : ComponentBase
 {
     private async Task LoadClients()
     {
-        // Identity scope names feed both the role list and the item list, which are refilled
+        // Identity scope names feed the available lists of both dialogs, which are refilled
         // rather than appended to.
         var identityResources = await IdentityResourceAppService.GetAllListAsync();
         var identityScopes = identityResources.Select(x => x.Name).ToList();
-        availableRoles.Clear();
-        availableRoles.AddRange(identityScopes);
-        availableItems.Clear();
-        availableItems.AddRange(identityScopes);
+        createAvailableIdentityResources.Clear();
+        createAvailableIdentityResources.AddRange(identityScopes);
+        availableIdentityResources.Clear();
+        availableIdentityResources.AddRange(identityScopes);
 
         var apiResourceList = await ApiResourceAppService.GetAllListAsync();
         apiResources.Clear();
@@ -74,13 +74,13 @@ public partial class ClientManagement : ComponentBase
         expiration = null;
         secrets.Clear();
         await LoadClients();
-        assignedRoles.Clear();
-        identityResourceScopes.Clear();
+        createAssignedIdentityResources.Clear();
+        createApiResourceScopes.Clear();
         foreach (var item in apiResources)
         {
             // Every API resource starts with an empty scope list, so lookups by resource name on
             // the create form always find a key.
-            identityResourceScopes[item.Name] = new List<string>();
+            createApiResourceScopes[item.Name] = new List<string>();
         }
         
         if (createDialog != null)

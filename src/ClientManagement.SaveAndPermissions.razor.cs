@@ -37,7 +37,7 @@ public partial class ClientManagement : ComponentBase
 
         // Sends the assigned scopes followed by every scope grouped under API resources as one
         // flat list. Nothing removes duplicates, so a scope present in both sources is sent twice.
-        var scopes = assignedItems.ToList();
+        var scopes = assignedIdentityResources.ToList();
         scopes.AddRange(apiResourceScopes.SelectMany(x => x.Value));
 
         var updateInput = new UpdateClientDto

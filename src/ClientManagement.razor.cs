@@ -66,15 +66,15 @@ public partial class ClientManagement : ComponentBase
     private ClientSecretDto clientSecret = new() { Type = "SharedSecret" };
     private readonly List<ClientSecretDto> secrets = [];
 
-    private readonly List<string> assignedRoles = [];
-    private readonly List<string> availableRoles = [];
+    private readonly List<string> createAssignedIdentityResources = [];
+    private readonly List<string> createAvailableIdentityResources = [];
 
-    private readonly Dictionary<string, List<string>> identityResourceScopes = new();
+    private readonly Dictionary<string, List<string>> createApiResourceScopes = new();
 
     private ClientSecretDto newSecret = new() { Type = "SharedSecret" };
 
-    private string frontChannelLogoutUriInput = string.Empty;
-    private string backChannelLogoutUriInput = string.Empty;
+    private string redirectUriInput = string.Empty;
+    private string postLogoutRedirectUriInput = string.Empty;
     private string corsOriginInput = string.Empty;
 
     private string claimType = string.Empty;
@@ -87,14 +87,14 @@ public partial class ClientManagement : ComponentBase
 
     private string customGrantType = string.Empty;
 
-    private string newPropertyValue = string.Empty;
+    private string newRestriction = string.Empty;
     private ClientPropertyDto newProperty = new();
 
     private DateTime? expiration;
 
     private ClientEditModel? clientModel;
 
-    private DateTime? createdDate;
+    private DateTime? newSecretExpiration;
     private Guid selectedClientId;
 
     private bool canCreateClient;
@@ -102,8 +102,8 @@ public partial class ClientManagement : ComponentBase
     private bool canDelete;
     private bool canManagePermissions;
 
-    private readonly List<string> assignedItems = [];
-    private readonly List<string> availableItems = [];
+    private readonly List<string> assignedIdentityResources = [];
+    private readonly List<string> availableIdentityResources = [];
 
     private readonly Dictionary<string, List<string>> apiResourceScopes = new();
 
@@ -113,7 +113,7 @@ public partial class ClientManagement : ComponentBase
     /// Display name and stored value pairs for the secret type selector; the value is what gets
     /// saved.
     /// </summary>
-    private readonly List<(string Name, string Value)> properties =
+    private readonly List<(string Name, string Value)> secretTypes =
     [
         ("Shared Secret", "SharedSecret"),
         ("X509 Thumbprint", "X509Thumbprint")
@@ -189,45 +189,45 @@ public partial class ClientManagement : ComponentBase
     }
 
     /// <summary>
-    /// Adds the text in frontChannelLogoutUriInput to RedirectUris. Blank input or no open client
+    /// Adds the text in redirectUriInput to RedirectUris. Blank input or no open client
     /// does nothing; an exact duplicate is skipped, but the input is cleared either way.
     /// </summary>
     private void AddRedirectUri()
     {
-        if (clientModel is null || string.IsNullOrWhiteSpace(frontChannelLogoutUriInput))
+        if (clientModel is null || string.IsNullOrWhiteSpace(redirectUriInput))
         {
             return;
         }
 
         clientModel.RedirectUris ??= [];
 
-        if (!clientModel.RedirectUris.Contains(frontChannelLogoutUriInput))
+        if (!clientModel.RedirectUris.Contains(redirectUriInput))
         {
-            clientModel.RedirectUris.Add(frontChannelLogoutUriInput);
+            clientModel.RedirectUris.Add(redirectUriInput);
         }
 
-        frontChannelLogoutUriInput = string.Empty;
+        redirectUriInput = string.Empty;
     }
     
     /// <summary>
-    /// Adds the text in backChannelLogoutUriInput to PostLogoutRedirectUris, skipping blanks and
+    /// Adds the text in postLogoutRedirectUriInput to PostLogoutRedirectUris, skipping blanks and
     /// exact duplicates and clearing the input afterwards.
     /// </summary>
     private void AddPostLogoutUri()
     {
-        if (clientModel is null || string.IsNullOrWhiteSpace(backChannelLogoutUriInput))
+        if (clientModel is null || string.IsNullOrWhiteSpace(postLogoutRedirectUriInput))
         {
             return;
         }
 
         clientModel.PostLogoutRedirectUris ??= [];
 
-        if (!clientModel.PostLogoutRedirectUris.Contains(backChannelLogoutUriInput))
+        if (!clientModel.PostLogoutRedirectUris.Contains(postLogoutRedirectUriInput))
         {
-            clientModel.PostLogoutRedirectUris.Add(backChannelLogoutUriInput);
+            clientModel.PostLogoutRedirectUris.Add(postLogoutRedirectUriInput);
         }
 
-        backChannelLogoutUriInput = string.Empty;
+        postLogoutRedirectUriInput = string.Empty;
     }
 
     /// <summary>
@@ -271,61 +271,62 @@ public partial class ClientManagement : ComponentBase
     }
 
     /// <summary>
-    /// With check true the resource moves from assignedRoles to availableRoles, otherwise from
-    /// assignedItems to availableItems. Removing a missing entry is a no-op, and the Contains test
+    /// With forCreate true the resource moves from createAssignedIdentityResources to
+    /// createAvailableIdentityResources, otherwise from assignedIdentityResources to
+    /// availableIdentityResources. Removing a missing entry is a no-op, and the Contains test
     /// keeps the target list free of duplicates when called twice.
     /// </summary>
-    private void SelectIdentityResource(string resource, bool check)
+    private void UnassignIdentityResource(string resource, bool forCreate)
     {
-        if (check)
+        if (forCreate)
         {
-            assignedRoles.Remove(resource);
-            if (!availableRoles.Contains(resource))
+            createAssignedIdentityResources.Remove(resource);
+            if (!createAvailableIdentityResources.Contains(resource))
             {
-                availableRoles.Add(resource);
+                createAvailableIdentityResources.Add(resource);
             }
         }
         else
         {
-            assignedItems.Remove(resource);
-            if (!availableItems.Contains(resource))
+            assignedIdentityResources.Remove(resource);
+            if (!availableIdentityResources.Contains(resource))
             {
-                availableItems.Add(resource);
+                availableIdentityResources.Add(resource);
             }
         }
     }
 
     /// <summary>
-    /// Mirror of SelectIdentityResource: moves the resource from the available list back to the
-    /// assigned list for the same check flag, again without duplicating it.
+    /// Mirror of UnassignIdentityResource: moves the resource from the available list back to the
+    /// assigned list for the same forCreate flag, again without duplicating it.
     /// </summary>
-    private void DeselectIdentityResource(string resource, bool check)
+    private void AssignIdentityResource(string resource, bool forCreate)
     {
-        if (check)
+        if (forCreate)
         {
-            availableRoles.Remove(resource);
-            if (!assignedRoles.Contains(resource))
+            createAvailableIdentityResources.Remove(resource);
+            if (!createAssignedIdentityResources.Contains(resource))
             {
-                assignedRoles.Add(resource);
+                createAssignedIdentityResources.Add(resource);
             }
         }
         else
         {
-            availableItems.Remove(resource);
-            if (!assignedItems.Contains(resource))
+            availableIdentityResources.Remove(resource);
+            if (!assignedIdentityResources.Contains(resource))
             {
-                assignedItems.Add(resource);
+                assignedIdentityResources.Add(resource);
             }
         }
     }
 
     /// <summary>
-    /// When check is true the API resource's scopes are stored in identityResourceScopes under its
-    /// name, otherwise in apiResourceScopes. An unknown name changes nothing. Each call replaces
+    /// When forCreate is true the API resource's scopes are stored in createApiResourceScopes under
+    /// its name, otherwise in apiResourceScopes. An unknown name changes nothing. Each call replaces
     /// the previous entry, so a resource with scopes "read" and "write" always ends with exactly
     /// that two-item list.
     /// </summary>
-    private void UpdateApiResourceScopes(string apiResourceName, bool check)
+    private void UpdateApiResourceScopes(string apiResourceName, bool forCreate)
     {
         var apiResource = apiResources.FirstOrDefault(f => f.Name == apiResourceName);
         if (apiResource is null)
@@ -334,9 +335,9 @@ public partial class ClientManagement : ComponentBase
         }
 
         var scopes = apiResource.Scopes.Select(gt => gt.Scope).ToList();
-        if (check)
+        if (forCreate)
         {
-            identityResourceScopes[apiResourceName] = scopes;
+            createApiResourceScopes[apiResourceName] = scopes;
         }
         else
         {
@@ -348,11 +349,11 @@ public partial class ClientManagement : ComponentBase
     /// Stores an empty list rather than removing the key, so later lookups by resource name still
     /// find an entry.
     /// </summary>
-    private void ResetApiResourceScopes(string resourceName, bool check)
+    private void ResetApiResourceScopes(string resourceName, bool forCreate)
     {
-        if (check)
+        if (forCreate)
         {
-            identityResourceScopes[resourceName] = [];
+            createApiResourceScopes[resourceName] = [];
         }
         else
         {
