@@ -76,8 +76,8 @@ public partial class ClientManagement
             builder.AddComponentParameter(9, "Outlined", true);
             builder.AddComponentParameter(10, "HeaderContent", new RenderFragment(RenderSecretsTableHeader));
             // RowTemplate takes a RenderFragment of ClientSecretDto, so the table calls
-            // RenderSecretRow2 once for each item in secrets.
-            builder.AddComponentParameter(11, "RowTemplate", new RenderFragment<ClientSecretDto>(RenderSecretRow2));
+            // RenderCreateSecretRow once for each item in secrets.
+            builder.AddComponentParameter(11, "RowTemplate", new RenderFragment<ClientSecretDto>(RenderCreateSecretRow));
             builder.CloseComponent();
         }
     }
@@ -121,7 +121,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(1, "Margin", Margin.Dense);
         builder.AddComponentParameter(2, "Label", (string)AbpLocalizer["Type"]);
         builder.AddComponentParameter(3, "Value", clientSecret.Type);
-        builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string>(this, SetSecretType2));
+        builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string>(this, SetCreateSecretType));
         builder.AddAttribute(5, "ChildContent", new RenderFragment(RenderSecretTypeItems));
         builder.CloseComponent();
 
@@ -130,11 +130,11 @@ public partial class ClientManagement
         builder.AddComponentParameter(8, "Label", (string)AbpLocalizer["Value"]);
         builder.AddComponentParameter(9, "Class", "mt-2");
         builder.AddComponentParameter(10, "Value", clientSecret.Value);
-        builder.AddComponentParameter(11, "ValueChanged", EventCallback.Factory.Create<string>(this, SetSecretValue2));
+        builder.AddComponentParameter(11, "ValueChanged", EventCallback.Factory.Create<string>(this, SetCreateSecretValue));
         builder.CloseComponent();
     }
 
-    private void SetSecretType2(string value)
+    private void SetCreateSecretType(string value)
     {
         clientSecret.Type = value;
     }
@@ -155,7 +155,7 @@ public partial class ClientManagement
         }
     }
 
-    private void SetSecretValue2(string value)
+    private void SetCreateSecretValue(string value)
     {
         clientSecret.Value = value;
     }
@@ -166,7 +166,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(1, "Margin", Margin.Dense);
         builder.AddComponentParameter(2, "Label", (string)AbpLocalizer["Description"]);
         builder.AddComponentParameter(3, "Value", clientSecret.Description);
-        builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string>(this, SetSecretDescription2));
+        builder.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<string>(this, SetCreateSecretDescription));
         builder.CloseComponent();
 
         // The date is kept in the separate field expiration, not on clientSecret. Clearing the
@@ -180,7 +180,7 @@ public partial class ClientManagement
         builder.CloseComponent();
     }
 
-    private void SetSecretDescription2(string value)
+    private void SetCreateSecretDescription(string value)
     {
         clientSecret.Description = value;
     }
@@ -244,7 +244,7 @@ public partial class ClientManagement
     /// and the delete handler always refer to the row's own item. The cell sequence numbers restart
     /// at 0 because each cell fragment is diffed on its own.
     /// </summary>
-    private RenderFragment RenderSecretRow2(ClientSecretDto context) => rowBuilder =>
+    private RenderFragment RenderCreateSecretRow(ClientSecretDto context) => rowBuilder =>
     {
         rowBuilder.OpenComponent<MudTd>(0);
         rowBuilder.AddAttribute(1, "ChildContent", (RenderFragment)(cellBuilder =>

@@ -192,7 +192,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(983, "\r\n                    ");
             builder.OpenComponent<MudTabPanel>(984);
             builder.AddComponentParameter(985, "Text", (string)AbpLocalizer["IdentityProviderRestrictions"]);
-            builder.AddAttribute(986, "ChildContent", new RenderFragment(AddIdentityProviderRestrictionsControl));
+            builder.AddAttribute(986, "ChildContent", new RenderFragment(RenderIdentityProviderRestrictions));
             builder.CloseComponent();
             builder.AddMarkupContent(1037, "\r\n                    ");
             builder.OpenComponent<MudTabPanel>(1038);
@@ -207,12 +207,12 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             // not overlap numbers used elsewhere in this method. Value plus ValueChanged gives
             // two-way binding: the setter writes the edit into clientModel, and the next render
             // reads it back.
-            MudFieldRenderers.RenderLabeledTextField<string>(builder, 363, 364, Margin.Dense, 365, (string)AbpLocalizer["ClientName"], 366, clientModel.ClientName, 367, EventCallback.Factory.Create<string>(this, SetClientName2));
+            MudFieldRenderers.RenderLabeledTextField<string>(builder, 363, 364, Margin.Dense, 365, (string)AbpLocalizer["ClientName"], 366, clientModel.ClientName, 367, EventCallback.Factory.Create<string>(this, SetEditClientName));
             builder.AddMarkupContent(368, "\r\n                        ");
             // The 3 is the number of visible lines for the multiline description box.
             MudFieldRenderers.RenderMultilineTextField<string>(builder, 369, 370, Margin.Dense, 371, (string)AbpLocalizer["Description"], 372, 3, 373, "mt-2", 374, clientModel.Description, 375, EventCallback.Factory.Create<string>(this, SetDescription));
             builder.AddMarkupContent(376, "\r\n                        ");
-            MudFieldRenderers.RenderClassTextField<string>(builder, 377, 378, Margin.Dense, 379, (string)AbpLocalizer["ClientUri"], 380, "mt-2", 381, clientModel.ClientUri, 382, EventCallback.Factory.Create<string>(this, SetClientUri2));
+            MudFieldRenderers.RenderClassTextField<string>(builder, 377, 378, Margin.Dense, 379, (string)AbpLocalizer["ClientUri"], 380, "mt-2", 381, clientModel.ClientUri, 382, EventCallback.Factory.Create<string>(this, SetEditClientUri));
             builder.AddMarkupContent(383, "\r\n                        ");
             MudFieldRenderers.RenderClassTextField<string>(builder, 384, 385, Margin.Dense, 386, (string)AbpLocalizer["LogoUri"], 387, "mt-2", 388, clientModel.LogoUri, 389, EventCallback.Factory.Create<string>(this, SetLogoUri));
             builder.AddMarkupContent(390, "\r\n                        ");
@@ -290,7 +290,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
         /// The ValueChanged setters write straight into clientModel and do nothing else. Nothing is
         /// persisted until a separate save action runs.
         /// </summary>
-        private void SetClientName2(string value)
+        private void SetEditClientName(string value)
         {
             clientModel.ClientName = value;
         }
@@ -300,7 +300,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             clientModel.Description = value;
         }
 
-        private void SetClientUri2(string value)
+        private void SetEditClientUri(string value)
         {
             clientModel.ClientUri = value;
         }

@@ -165,7 +165,7 @@ public partial class ClientManagement
     /// Same layout as the grant types section: inputs, then a table that shows only when non-empty,
     /// then the local login switch. The switch renders whether or not any restrictions exist.
     /// </summary>
-    private void AddIdentityProviderRestrictionsControl(RenderTreeBuilder builder)
+    private void RenderIdentityProviderRestrictions(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudGrid>(987);
         builder.AddComponentParameter(988, "Class", "mb-3");
@@ -185,9 +185,9 @@ public partial class ClientManagement
         builder.AddComponentParameter(1033, "Label", (string)AbpLocalizer["EnableLocalLogin"]);
         builder.AddComponentParameter(1034, "Class", "mt-2");
         // Value and ValueChanged together give two-way binding. The checkbox always reflects
-        // clientModel.EnableLocalLogin and writes back through SetEnableLocalLogin2.
+        // clientModel.EnableLocalLogin and writes back through SetEnableLocalLogin.
         builder.AddComponentParameter(1035, "Value", clientModel.EnableLocalLogin);
-        builder.AddComponentParameter(1036, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetEnableLocalLogin2));
+        builder.AddComponentParameter(1036, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetEnableLocalLogin));
         builder.CloseComponent();
     }
 
@@ -261,11 +261,6 @@ public partial class ClientManagement
         builder.CloseComponent();
     };
 
-    private void SetEnableLocalLogin2(bool value)
-    {
-        clientModel.EnableLocalLogin = value;
-    }
-
     /// <summary>
     /// Key/value properties: inputs on top, with a header and row table only when at least one
     /// property exists.
@@ -279,9 +274,9 @@ public partial class ClientManagement
 
         if (clientModel.Properties?.Any() == true)
         {
-            // BuildTableHeader2 supplies the column headings and BuildPropertyRow renders each
-            // ClientPropertyDto.
-            MudFieldRenderers.RenderDenseTable<ClientPropertyDto>(builder, 1076, 1077, clientModel.Properties, 1078, true, 1079, 0, 1080, true, 1081, new RenderFragment(BuildTableHeader2), 1091, new RenderFragment<ClientPropertyDto>(BuildPropertyRow));
+            // BuildPropertiesTableHeader supplies the column headings and BuildPropertyRow renders
+            // each ClientPropertyDto.
+            MudFieldRenderers.RenderDenseTable<ClientPropertyDto>(builder, 1076, 1077, clientModel.Properties, 1078, true, 1079, 0, 1080, true, 1081, new RenderFragment(BuildPropertiesTableHeader), 1091, new RenderFragment<ClientPropertyDto>(BuildPropertyRow));
         }
     }
 
@@ -354,7 +349,7 @@ public partial class ClientManagement
     /// Key, value and an empty cell over the delete buttons, numbered 1082 to 1090 inside the
     /// range the table call leaves between 1081 and 1091.
     /// </summary>
-    private void BuildTableHeader2(RenderTreeBuilder builder)
+    private void BuildPropertiesTableHeader(RenderTreeBuilder builder)
     {
         builder.OpenComponent<MudTh>(1082);
         builder.AddAttribute(1083, "ChildContent", (RenderFragment)(cell => cell.AddContent(1084, (string)AbpLocalizer["Key"])));

@@ -55,7 +55,7 @@ public partial class ClientManagement : ComponentBase
         builder.OpenComponent<MudItem>(641);
         builder.AddComponentParameter(642, "xs", 12);
         builder.AddComponentParameter(643, "sm", 6);
-        builder.AddAttribute(644, "ChildContent", (RenderFragment)RenderDescriptionAndExpiration2);
+        builder.AddAttribute(644, "ChildContent", (RenderFragment)RenderNewSecretDescriptionAndExpiration);
         builder.CloseComponent();
     }
 
@@ -91,7 +91,7 @@ public partial class ClientManagement : ComponentBase
         newSecret.Value = value;
     }
 
-    private void RenderDescriptionAndExpiration2(RenderTreeBuilder builder)
+    private void RenderNewSecretDescriptionAndExpiration(RenderTreeBuilder builder)
     {
         MudFieldRenderers.RenderLabeledTextField<string>(builder, 645, 646, Margin.Dense, 647, AbpLocalizer["Description"], 648, newSecret.Description, 649,
             EventCallback.Factory.Create<string>(this, SetSecretDescription));
@@ -103,7 +103,7 @@ public partial class ClientManagement : ComponentBase
         // The picker shows newSecretExpiration, not a field on newSecret. The chosen expiry stays
         // in newSecretExpiration until other code copies it over.
         builder.AddComponentParameter(655, "Date", newSecretExpiration);
-        builder.AddComponentParameter(656, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, SetExpiration2));
+        builder.AddComponentParameter(656, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, SetNewSecretExpiration));
         builder.CloseComponent();
     }
 
@@ -115,7 +115,7 @@ public partial class ClientManagement : ComponentBase
     /// <summary>
     /// Null is stored as is when the picker is cleared, meaning no expiry has been chosen.
     /// </summary>
-    private void SetExpiration2(DateTime? value)
+    private void SetNewSecretExpiration(DateTime? value)
     {
         newSecretExpiration = value;
     }

@@ -313,11 +313,11 @@ public partial class ClientManagement
         builder.AddMarkupContent(113, "\r\n                        ");
         MudFieldRenderers.RenderRequiredClassTextField<string>(builder, 114, 115, Margin.Dense, 116, AbpLocalizer["ClientName"].Value, 117, true, 118, "mt-2", 119, createClient.ClientName, 120, EventCallback.Factory.Create<string>(this, SetClientName));
         builder.AddMarkupContent(121, "\r\n                        ");
-        MudFieldRenderers.RenderMultilineTextField<string>(builder, 122, 123, Margin.Dense, 124, AbpLocalizer["Description"].Value, 125, 3, 126, "mt-2", 127, createClient.Description, 128, EventCallback.Factory.Create<string>(this, SetDescription2));
+        MudFieldRenderers.RenderMultilineTextField<string>(builder, 122, 123, Margin.Dense, 124, AbpLocalizer["Description"].Value, 125, 3, 126, "mt-2", 127, createClient.Description, 128, EventCallback.Factory.Create<string>(this, SetCreateDescription));
         builder.AddMarkupContent(129, "\r\n                        ");
         MudFieldRenderers.RenderClassTextField<string>(builder, 130, 131, Margin.Dense, 132, AbpLocalizer["ClientUri"].Value, 133, "mt-2", 134, createClient.ClientUri, 135, EventCallback.Factory.Create<string>(this, SetClientUri));
         builder.AddMarkupContent(136, "\r\n                        ");
-        MudFieldRenderers.RenderClassTextField<string>(builder, 137, 138, Margin.Dense, 139, AbpLocalizer["LogoUri"].Value, 140, "mt-2", 141, createClient.LogoUri, 142, EventCallback.Factory.Create<string>(this, SetLogoUri2));
+        MudFieldRenderers.RenderClassTextField<string>(builder, 137, 138, Margin.Dense, 139, AbpLocalizer["LogoUri"].Value, 140, "mt-2", 141, createClient.LogoUri, 142, EventCallback.Factory.Create<string>(this, SetCreateLogoUri));
         builder.AddMarkupContent(143, "\r\n                        ");
         builder.OpenComponent<MudCheckBox<bool>>(144);
         builder.AddComponentParameter(145, "Color", Color.Primary);
@@ -325,9 +325,9 @@ public partial class ClientManagement
         builder.AddComponentParameter(147, "Label", AbpLocalizer["RequireConsent"].Value);
         builder.AddComponentParameter(148, "Class", "mt-2");
         // The checkbox is bound one way with an explicit callback; the change reaches the model
-        // only through SetRequireConsent2.
+        // only through SetCreateRequireConsent.
         builder.AddComponentParameter(149, "Value", createClient.RequireConsent);
-        builder.AddComponentParameter(150, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetRequireConsent2));
+        builder.AddComponentParameter(150, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetCreateRequireConsent));
         builder.CloseComponent();
     }
 
@@ -345,7 +345,7 @@ public partial class ClientManagement
         createClient.ClientName = value;
     }
 
-    private void SetDescription2(string value)
+    private void SetCreateDescription(string value)
     {
         createClient.Description = value;
     }
@@ -355,12 +355,12 @@ public partial class ClientManagement
         createClient.ClientUri = value;
     }
 
-    private void SetLogoUri2(string value)
+    private void SetCreateLogoUri(string value)
     {
         createClient.LogoUri = value;
     }
 
-    private void SetRequireConsent2(bool value)
+    private void SetCreateRequireConsent(bool value)
     {
         createClient.RequireConsent = value;
     }
