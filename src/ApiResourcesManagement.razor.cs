@@ -499,7 +499,7 @@ public class ApiResourcesManagement : ComponentBase
         builder.CloseComponent();
         
         builder.OpenComponent<MudDialog>(92);
-        builder.AddComponentParameter(93, "DefaultFocus", (DefaultFocus?)DefaultFocus.None);
+        builder.AddComponentParameter(93, "DefaultFocus", DefaultFocus.None);
         builder.AddComponentParameter(94, "Options", new DialogOptions
         {
             BackdropClick = false,
@@ -749,7 +749,7 @@ public class ApiResourcesManagement : ComponentBase
         {
             builder.OpenComponent<MudCheckBox<bool>>(141);
             builder.AddComponentParameter(142, "Color", Color.Primary);
-            builder.AddComponentParameter(143, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(143, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(144, "Label", L["ShowInDiscoveryDocument"].Value);
             builder.AddComponentParameter(145, "Value", EditingEntity.ShowInDiscoveryDocument);
             builder.AddComponentParameter(146, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => EditingEntity.ShowInDiscoveryDocument = value));
@@ -759,7 +759,7 @@ public class ApiResourcesManagement : ComponentBase
         {
             builder.OpenComponent<MudCheckBox<bool>>(147);
             builder.AddComponentParameter(148, "Color", Color.Primary);
-            builder.AddComponentParameter(149, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(149, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(150, "Label", L["Enabled"].Value);
             builder.AddComponentParameter(151, "Value", EditingEntity.Enabled);
             builder.AddComponentParameter(152, "ValueChanged", EventCallback.Factory.Create<bool>(this, value => EditingEntity.Enabled = value));
@@ -812,7 +812,7 @@ public class ApiResourcesManagement : ComponentBase
             // MudChip raises OnClose when its close icon is clicked. Here the click moves the
             // claim to the not-owned list.
             builder.AddComponentParameter(180, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => RemoveOwnedClaim(claim)));
-            builder.AddComponentParameter(181, "Color", (Color?)Color.Primary);
+            builder.AddComponentParameter(181, "Color", Color.Primary);
             builder.AddComponentParameter(182, "ChildContent", TextContent(183, claim));
             builder.CloseComponent();
         }
@@ -833,7 +833,7 @@ public class ApiResourcesManagement : ComponentBase
             // In the not-owned list, the chip's close action assigns the claim to the resource
             // instead of discarding it.
             builder.AddComponentParameter(193, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => AssignOwnedClaim(claim)));
-            builder.AddComponentParameter(194, "Color", (Color?)Color.Default);
+            builder.AddComponentParameter(194, "Color", Color.Default);
             builder.AddComponentParameter(195, "ChildContent", TextContent(196, claim));
             builder.CloseComponent();
         }

@@ -318,7 +318,7 @@ public partial class ClientManagement
                 createAssignedIdentityResources.Remove(itemName);
                 createAvailableIdentityResources.Add(itemName);
             }));
-            builder.AddComponentParameter(6, "Color", (Color?)Color.Primary);
+            builder.AddComponentParameter(6, "Color", Color.Primary);
             builder.AddAttribute(7, "ChildContent", (RenderFragment)(chipBuilder =>
             {
                 chipBuilder.AddContent(0, itemName);
@@ -346,7 +346,7 @@ public partial class ClientManagement
                 createAvailableIdentityResources.Remove(itemName);
                 createAssignedIdentityResources.Add(itemName);
             }));
-            builder.AddComponentParameter(16, "Color", (Color?)Color.Default);
+            builder.AddComponentParameter(16, "Color", Color.Default);
             builder.AddAttribute(17, "ChildContent", (RenderFragment)(chipBuilder =>
             {
                 chipBuilder.AddContent(0, itemName);
@@ -389,7 +389,7 @@ public partial class ClientManagement
                     // The chip moves lists only if that call leaves the entry missing or empty.
                     ResetApiResourceScopes(apiResource.Name, true);
                 }));
-                builder.AddComponentParameter(6, "Color", (Color?)Color.Primary);
+                builder.AddComponentParameter(6, "Color", Color.Primary);
                 builder.AddAttribute(7, "ChildContent", (RenderFragment)(chipBuilder =>
                 {
                     // The chip label falls back to Name when DisplayName is null or empty.
@@ -422,7 +422,7 @@ public partial class ClientManagement
                     // chip moves only if that call leaves at least one scope under the name.
                     UpdateApiResourceScopes(apiResource.Name, true);
                 }));
-                builder.AddComponentParameter(16, "Color", (Color?)Color.Default);
+                builder.AddComponentParameter(16, "Color", Color.Default);
                 builder.AddAttribute(17, "ChildContent", (RenderFragment)(chipBuilder =>
                 {
                     chipBuilder.AddContent(0, apiResource.DisplayName.IsNullOrEmpty() ? apiResource.Name : apiResource.DisplayName);

@@ -217,11 +217,10 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             MudFieldRenderers.RenderClassTextField<string>(builder, 384, 385, Margin.Dense, 386, (string)AbpLocalizer["LogoUri"], 387, "mt-2", 388, clientModel.LogoUri, 389, EventCallback.Factory.Create<string>(this, SetLogoUri));
             builder.AddMarkupContent(390, "\r\n                        ");
             // The five checkboxes from here onward share one pattern. Color applies when the box
-            // is checked, and UncheckedColor is passed as a nullable value to match the
-            // parameter's declared type.
+            // is checked, and UncheckedColor when it is not.
             builder.OpenComponent<MudCheckBox<bool>>(391);
             builder.AddComponentParameter(392, "Color", Color.Primary);
-            builder.AddComponentParameter(393, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(393, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(394, "Label", (string)AbpLocalizer["RequireConsent"]);
             builder.AddComponentParameter(395, "Value", clientModel.RequireConsent);
             builder.AddComponentParameter(396, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetRequireConsent));
@@ -229,7 +228,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(397, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(398);
             builder.AddComponentParameter(399, "Color", Color.Primary);
-            builder.AddComponentParameter(400, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(400, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(401, "Label", (string)AbpLocalizer["RequireRequestObject"]);
             builder.AddComponentParameter(402, "Value", clientModel.RequireRequestObject);
             builder.AddComponentParameter(403, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetRequireRequestObject));
@@ -237,7 +236,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(404, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(405);
             builder.AddComponentParameter(406, "Color", Color.Primary);
-            builder.AddComponentParameter(407, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(407, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(408, "Label", (string)AbpLocalizer["AllowRememberConsent"]);
             builder.AddComponentParameter(409, "Value", clientModel.AllowRememberConsent);
             builder.AddComponentParameter(410, "ValueChanged", EventCallback.Factory.Create<bool>(this, OnAllowRememberConsentChanged));
@@ -245,7 +244,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(411, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(412);
             builder.AddComponentParameter(413, "Color", Color.Primary);
-            builder.AddComponentParameter(414, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(414, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(415, "Label", (string)AbpLocalizer["Enabled"]);
             builder.AddComponentParameter(416, "Value", clientModel.Enabled);
             builder.AddComponentParameter(417, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetEnabled));
@@ -253,7 +252,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(418, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(419);
             builder.AddComponentParameter(420, "Color", Color.Primary);
-            builder.AddComponentParameter(421, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(421, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(422, "Label", (string)AbpLocalizer["AllowOfflineAccess"]);
             builder.AddComponentParameter(423, "Value", clientModel.AllowOfflineAccess);
             builder.AddComponentParameter(424, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetAllowOfflineAccess));
@@ -265,7 +264,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(432, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(433);
             builder.AddComponentParameter(434, "Color", Color.Primary);
-            builder.AddComponentParameter(435, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(435, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(436, "Label", (string)AbpLocalizer["FrontChannelLogoutSessionRequired"]);
             builder.AddComponentParameter(437, "Value", clientModel.FrontChannelLogoutSessionRequired);
             builder.AddComponentParameter(438, "ValueChanged", EventCallback.Factory.Create<bool>(this, SetFrontChannelLogoutSessionRequired));
@@ -275,7 +274,7 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer
             builder.AddMarkupContent(446, "\r\n                        ");
             builder.OpenComponent<MudCheckBox<bool>>(447);
             builder.AddComponentParameter(448, "Color", Color.Primary);
-            builder.AddComponentParameter(449, "UncheckedColor", (Color?)Color.Default);
+            builder.AddComponentParameter(449, "UncheckedColor", Color.Default);
             builder.AddComponentParameter(450, "Label", (string)AbpLocalizer["BackChannelLogoutSessionRequired"]);
             builder.AddComponentParameter(451, "Value", clientModel.BackChannelLogoutSessionRequired);
             builder.AddComponentParameter(452, "ValueChanged", EventCallback.Factory.Create<bool>(this, OnBackChannelLogoutSessionRequiredChanged));

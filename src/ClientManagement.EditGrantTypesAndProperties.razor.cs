@@ -181,7 +181,7 @@ public partial class ClientManagement
 
         builder.OpenComponent<MudCheckBox<bool>>(1030);
         builder.AddComponentParameter(1031, "Color", Color.Primary);
-        builder.AddComponentParameter(1032, "UncheckedColor", (Color?)Color.Default);
+        builder.AddComponentParameter(1032, "UncheckedColor", Color.Default);
         builder.AddComponentParameter(1033, "Label", (string)AbpLocalizer["EnableLocalLogin"]);
         builder.AddComponentParameter(1034, "Class", "mt-2");
         // Value and ValueChanged together give two-way binding. The checkbox always reflects

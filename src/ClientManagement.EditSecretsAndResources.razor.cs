@@ -34,7 +34,7 @@ public partial class ClientManagement : ComponentBase
         builder.AddComponentParameter(663, "Size", Size.Small);
         // The button's click is wired to AddNewClientSecret; the fields above only write into
         // newSecret and newSecretExpiration.
-        builder.AddComponentParameter(664, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddNewClientSecret)));
+        builder.AddComponentParameter(664, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddNewClientSecret));
         builder.AddAttribute(665, "ChildContent", (RenderFragment)RenderAddNewLabel);
         builder.CloseComponent();
         builder.CloseElement();
@@ -232,7 +232,7 @@ public partial class ClientManagement : ComponentBase
             // Closing an assigned chip calls UnassignIdentityResource and an available one
             // AssignIdentityResource, each moving the item to the other list.
             builder.AddComponentParameter(724, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => UnassignIdentityResource(itemName, false)));
-            builder.AddComponentParameter(725, "Color", (Color?)Color.Primary);
+            builder.AddComponentParameter(725, "Color", Color.Primary);
             builder.AddAttribute(726, "ChildContent", (RenderFragment)(chip => chip.AddContent(727, itemName)));
             builder.CloseComponent();
         }
@@ -252,7 +252,7 @@ public partial class ClientManagement : ComponentBase
         {
             builder.OpenComponent<MudChip<string>>(736);
             builder.AddComponentParameter(737, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => AssignIdentityResource(itemName, false)));
-            builder.AddComponentParameter(738, "Color", (Color?)Color.Default);
+            builder.AddComponentParameter(738, "Color", Color.Default);
             builder.AddAttribute(739, "ChildContent", (RenderFragment)(chip => chip.AddContent(740, itemName)));
             builder.CloseComponent();
         }
@@ -287,7 +287,7 @@ public partial class ClientManagement : ComponentBase
                 // Closing an assigned chip passes the resource name, not the display name, so the
                 // lookup key stays stable even when a display name is set.
                 builder.AddComponentParameter(751, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => ResetApiResourceScopes(apiResource.Name, false)));
-                builder.AddComponentParameter(752, "Color", (Color?)Color.Primary);
+                builder.AddComponentParameter(752, "Color", Color.Primary);
                 builder.AddAttribute(753, "ChildContent", (RenderFragment)(chip =>
                     chip.AddContent(754, apiResource.DisplayName.IsNullOrEmpty() ? apiResource.Name : apiResource.DisplayName)));
                 builder.CloseComponent();
@@ -315,7 +315,7 @@ public partial class ClientManagement : ComponentBase
                 // The next render moves the chip only if that call leaves scopes in
                 // apiResourceScopes for the name.
                 builder.AddComponentParameter(764, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => UpdateApiResourceScopes(apiResource.Name, false)));
-                builder.AddComponentParameter(765, "Color", (Color?)Color.Default);
+                builder.AddComponentParameter(765, "Color", Color.Default);
                 builder.AddAttribute(766, "ChildContent", (RenderFragment)(chip =>
                     chip.AddContent(767, apiResource.DisplayName.IsNullOrEmpty() ? apiResource.Name : apiResource.DisplayName)));
                 builder.CloseComponent();

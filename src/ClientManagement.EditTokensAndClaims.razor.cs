@@ -30,7 +30,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(773, "Margin", Margin.Dense);
         builder.AddComponentParameter(774, "Label", AbpLocalizer["AccessTokenLifetime"].Value);
         builder.AddComponentParameter(775, "Value", clientModel.AccessTokenLifetime);
-        builder.AddComponentParameter(776, "ValueChanged", EventCallback.Factory.Create<int>(this, new Action<int>(SetAccessTokenLifetime)));
+        builder.AddComponentParameter(776, "ValueChanged", EventCallback.Factory.Create<int>(this, SetAccessTokenLifetime));
         builder.CloseComponent();
         builder.AddMarkupContent(777, FieldSpacing);
 
@@ -39,7 +39,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(780, "Label", AbpLocalizer["AccessTokenType"].Value);
         builder.AddComponentParameter(781, "Class", "mt-2");
         builder.AddComponentParameter(782, "Value", clientModel.AccessTokenType);
-        builder.AddComponentParameter(783, "ValueChanged", EventCallback.Factory.Create<int>(this, new Action<int>(SetAccessTokenType)));
+        builder.AddComponentParameter(783, "ValueChanged", EventCallback.Factory.Create<int>(this, SetAccessTokenType));
         builder.CloseComponent();
         builder.AddMarkupContent(784, FieldSpacing);
 
@@ -50,12 +50,12 @@ public partial class ClientManagement
         builder.AddComponentParameter(787, "Label", AbpLocalizer["ConsentLifetime"].Value);
         builder.AddComponentParameter(788, "Class", "mt-2");
         builder.AddComponentParameter(789, "Value", clientModel.ConsentLifetime);
-        builder.AddComponentParameter(790, "ValueChanged", EventCallback.Factory.Create<int?>(this, new Action<int?>(SetConsentLifetime)));
+        builder.AddComponentParameter(790, "ValueChanged", EventCallback.Factory.Create<int?>(this, SetConsentLifetime));
         builder.CloseComponent();
         builder.AddMarkupContent(791, FieldSpacing);
 
         MudFieldRenderers.RenderClassTextField<string>(builder, 792, 793, Margin.Dense, 794, AbpLocalizer["PairWiseSubjectSalt"].Value, 795, "mt-2", 796, clientModel.PairWiseSubjectSalt, 797,
-            EventCallback.Factory.Create<string>(this, new Action<string>(SetPairWiseSubjectSalt)));
+            EventCallback.Factory.Create<string>(this, SetPairWiseSubjectSalt));
         builder.AddMarkupContent(798, FieldSpacing);
 
         BuildCheckBox(builder, 799, "IncludeJwtId", clientModel.IncludeJwtId, SetIncludeJwtId);
@@ -66,12 +66,12 @@ public partial class ClientManagement
         builder.AddComponentParameter(808, "Label", AbpLocalizer["UserSsoLifetime"].Value);
         builder.AddComponentParameter(809, "Class", "mt-2");
         builder.AddComponentParameter(810, "Value", clientModel.UserSsoLifetime);
-        builder.AddComponentParameter(811, "ValueChanged", EventCallback.Factory.Create<int?>(this, new Action<int?>(SetUserSsoLifetime)));
+        builder.AddComponentParameter(811, "ValueChanged", EventCallback.Factory.Create<int?>(this, SetUserSsoLifetime));
         builder.CloseComponent();
         builder.AddMarkupContent(812, FieldSpacing);
 
         MudFieldRenderers.RenderClassTextField<string>(builder, 813, 814, Margin.Dense, 815, AbpLocalizer["UserCodeType"].Value, 816, "mt-2", 817, clientModel.UserCodeType, 818,
-            EventCallback.Factory.Create<string>(this, new Action<string>(SetUserCodeType)));
+            EventCallback.Factory.Create<string>(this, SetUserCodeType));
         builder.AddMarkupContent(819, FieldSpacing);
 
         builder.OpenComponent<MudNumericField<int>>(820);
@@ -79,7 +79,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(822, "Label", AbpLocalizer["DeviceCodeLifetime"].Value);
         builder.AddComponentParameter(823, "Class", "mt-2");
         builder.AddComponentParameter(824, "Value", clientModel.DeviceCodeLifetime);
-        builder.AddComponentParameter(825, "ValueChanged", EventCallback.Factory.Create<int>(this, new Action<int>(SetDeviceCodeLifetime)));
+        builder.AddComponentParameter(825, "ValueChanged", EventCallback.Factory.Create<int>(this, SetDeviceCodeLifetime));
         builder.CloseComponent();
         builder.AddMarkupContent(826, FieldSpacing);
 
@@ -105,7 +105,7 @@ public partial class ClientManagement
         // re-renders.
         builder.OpenComponent<MudCheckBox<bool>>(sequence);
         builder.AddComponentParameter(sequence + 1, "Color", Color.Primary);
-        builder.AddComponentParameter(sequence + 2, "UncheckedColor", (Color?)Color.Default);
+        builder.AddComponentParameter(sequence + 2, "UncheckedColor", Color.Default);
         builder.AddComponentParameter(sequence + 3, "Label", AbpLocalizer[labelKey].Value);
         builder.AddComponentParameter(sequence + 4, "Value", value);
         // Because the callback's receiver is this, the component re-renders after the setter runs,
@@ -225,7 +225,7 @@ public partial class ClientManagement
     private void BuildClaimTypeItem(RenderTreeBuilder builder)
     {
         MudFieldRenderers.RenderLabeledTextField<string>(builder, 858, 859, Margin.Dense, 860, AbpLocalizer["Type"].Value, 861, claimType, 862,
-            EventCallback.Factory.Create<string>(this, new Action<string>(SetClaimType)));
+            EventCallback.Factory.Create<string>(this, SetClaimType));
     }
 
     /// <summary>
@@ -240,7 +240,7 @@ public partial class ClientManagement
     private void BuildClaimValueItem(RenderTreeBuilder builder)
     {
         MudFieldRenderers.RenderLabeledTextField<string>(builder, 868, 869, Margin.Dense, 870, AbpLocalizer["Value"].Value, 871, claimValue, 872,
-            EventCallback.Factory.Create<string>(this, new Action<string>(SetClaimValue)));
+            EventCallback.Factory.Create<string>(this, SetClaimValue));
     }
 
     private void SetClaimValue(string value)
@@ -256,7 +256,7 @@ public partial class ClientManagement
         builder.AddComponentParameter(882, "Size", Size.Small);
         // The button's click runs AddClientClaim and passes no claim data. The click event
         // arguments are dropped.
-        builder.AddComponentParameter(883, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(AddClientClaim)));
+        builder.AddComponentParameter(883, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, AddClientClaim));
         builder.AddAttribute(884, "ChildContent", (RenderFragment)BuildAddClaimButtonLabel);
         builder.CloseComponent();
     }

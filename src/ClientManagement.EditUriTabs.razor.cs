@@ -11,12 +11,6 @@ namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
 public partial class ClientManagement : ComponentBase
 {
     /// <summary>
-    /// SVG path markup handed to MudIconButton as its Icon, shared by the delete button of every
-    /// list row.
-    /// </summary>
-    private const string DeleteIconSvg = "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M6 19c0 1.1.9 2 2 2h8c1.1 0 2-.9 2-2V7H6v12zM19 4h-3.5l-1-1h-5l-1 1H5v2h14V4z\"/>";
-
-    /// <summary>
     /// Change handlers copy the new control value straight into the model; nothing is saved until
     /// the model itself is submitted.
     /// </summary>
@@ -157,7 +151,7 @@ public partial class ClientManagement : ComponentBase
             rowBuilder.AddAttribute(501, "ChildContent", (RenderFragment)(cellBuilder =>
             {
                 cellBuilder.OpenComponent<MudIconButton>(502);
-                cellBuilder.AddComponentParameter(503, "Icon", DeleteIconSvg);
+                cellBuilder.AddComponentParameter(503, "Icon", Icons.Material.Filled.Delete);
                 cellBuilder.AddComponentParameter(504, "Color", Color.Error);
                 cellBuilder.AddComponentParameter(505, "Size", Size.Small);
                 // Creating the callback with this as receiver makes the component re-render after
@@ -195,9 +189,7 @@ public partial class ClientManagement : ComponentBase
 
         builder.OpenComponent<MudCheckBox<bool>>(554);
         builder.AddComponentParameter(555, "Color", Color.Primary);
-        // The cast is needed because UncheckedColor is a nullable Color; passing the plain enum
-        // value would give the parameter a different runtime type.
-        builder.AddComponentParameter(556, "UncheckedColor", (Color?)Color.Default);
+        builder.AddComponentParameter(556, "UncheckedColor", Color.Default);
         builder.AddComponentParameter(557, "Label", AbpLocalizer["EnableLocalLogin"].Value);
         builder.AddComponentParameter(558, "Class", "mt-2");
         // The checkbox shows the model value and writes back only through ValueChanged, so the
@@ -266,7 +258,7 @@ public partial class ClientManagement : ComponentBase
             rowBuilder.AddAttribute(548, "ChildContent", (RenderFragment)(cellBuilder =>
             {
                 cellBuilder.OpenComponent<MudIconButton>(549);
-                cellBuilder.AddComponentParameter(550, "Icon", DeleteIconSvg);
+                cellBuilder.AddComponentParameter(550, "Icon", Icons.Material.Filled.Delete);
                 cellBuilder.AddComponentParameter(551, "Color", Color.Error);
                 cellBuilder.AddComponentParameter(552, "Size", Size.Small);
                 cellBuilder.AddComponentParameter(553, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
@@ -361,7 +353,7 @@ public partial class ClientManagement : ComponentBase
             rowBuilder.AddAttribute(602, "ChildContent", (RenderFragment)(cellBuilder =>
             {
                 cellBuilder.OpenComponent<MudIconButton>(603);
-                cellBuilder.AddComponentParameter(604, "Icon", DeleteIconSvg);
+                cellBuilder.AddComponentParameter(604, "Icon", Icons.Material.Filled.Delete);
                 cellBuilder.AddComponentParameter(605, "Color", Color.Error);
                 cellBuilder.AddComponentParameter(606, "Size", Size.Small);
                 cellBuilder.AddComponentParameter(607, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () =>

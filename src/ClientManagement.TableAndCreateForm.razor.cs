@@ -321,7 +321,7 @@ public partial class ClientManagement
         builder.AddMarkupContent(143, "\r\n                        ");
         builder.OpenComponent<MudCheckBox<bool>>(144);
         builder.AddComponentParameter(145, "Color", Color.Primary);
-        builder.AddComponentParameter(146, "UncheckedColor", (Color?)Color.Default);
+        builder.AddComponentParameter(146, "UncheckedColor", Color.Default);
         builder.AddComponentParameter(147, "Label", AbpLocalizer["RequireConsent"].Value);
         builder.AddComponentParameter(148, "Class", "mt-2");
         // The checkbox is bound one way with an explicit callback; the change reaches the model

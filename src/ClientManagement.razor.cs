@@ -381,7 +381,7 @@ public partial class ClientManagement : ComponentBase
         builder.OpenComponent<MudDialog>(6);
         // Both dialogs turn off backdrop clicks so an unsaved form is not dismissed by a stray
         // click outside.
-        builder.AddComponentParameter(7, "DefaultFocus", (DefaultFocus?)DefaultFocus.None);
+        builder.AddComponentParameter(7, "DefaultFocus", DefaultFocus.None);
         builder.AddComponentParameter(8, "Options", new DialogOptions { BackdropClick = false, MaxWidth = MaxWidth.Medium, FullWidth = true });
         builder.AddAttribute(9, "TitleContent", (RenderFragment)BuildCreateHeading);
         builder.AddAttribute(10, "DialogContent", (RenderFragment)BuildCreateForm);
@@ -392,7 +392,7 @@ public partial class ClientManagement : ComponentBase
         builder.CloseComponent();
 
         builder.OpenComponent<MudDialog>(13);
-        builder.AddComponentParameter(14, "DefaultFocus", (DefaultFocus?)DefaultFocus.None);
+        builder.AddComponentParameter(14, "DefaultFocus", DefaultFocus.None);
         builder.AddComponentParameter(15, "Options", new DialogOptions { BackdropClick = false, MaxWidth = MaxWidth.Large, FullWidth = true });
         builder.AddAttribute(16, "TitleContent", (RenderFragment)RenderTitle);
         builder.AddAttribute(17, "DialogContent", (RenderFragment)RenderEditForm);

@@ -417,7 +417,7 @@ public class IdentityResourcesManagement : ComponentBase
         builder.OpenComponent<MudDialog>(92);
         // The backdrop click is disabled so that clicking outside the dialog does not throw away
         // unsaved edits. The dialog closes only through Cancel or Save.
-        builder.AddComponentParameter(93, "DefaultFocus", (DefaultFocus?)DefaultFocus.None);
+        builder.AddComponentParameter(93, "DefaultFocus", DefaultFocus.None);
         builder.AddComponentParameter(94, "Options", new DialogOptions { BackdropClick = false, MaxWidth = MaxWidth.Medium, FullWidth = true });
         builder.AddAttribute(95, "TitleContent", (RenderFragment)RenderDialogTitle);
         builder.AddAttribute(100, "DialogContent", (RenderFragment)RenderDialogContent);
@@ -628,7 +628,7 @@ public class IdentityResourcesManagement : ComponentBase
     {
         builder.OpenComponent<MudCheckBox<bool>>(sequence);
         builder.AddComponentParameter(sequence + 1, "Color", Color.Primary);
-        builder.AddComponentParameter(sequence + 2, "UncheckedColor", (Color?)Color.Default);
+        builder.AddComponentParameter(sequence + 2, "UncheckedColor", Color.Default);
         builder.AddComponentParameter(sequence + 3, "Label", label);
         builder.AddComponentParameter(sequence + 4, "Value", value);
         builder.AddComponentParameter(sequence + 5, "ValueChanged", EventCallback.Factory.Create<bool>(this, valueChanged));
@@ -649,7 +649,7 @@ public class IdentityResourcesManagement : ComponentBase
         {
             builder.OpenComponent<MudChip<string>>(172);
             builder.AddComponentParameter(173, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => OnClaimClose(claim)));
-            builder.AddComponentParameter(174, "Color", (Color?)Color.Primary);
+            builder.AddComponentParameter(174, "Color", Color.Primary);
             builder.AddAttribute(175, "ChildContent", (RenderFragment)(chip => chip.AddContent(176, claim)));
             builder.CloseComponent();
         }
@@ -668,7 +668,7 @@ public class IdentityResourcesManagement : ComponentBase
         {
             builder.OpenComponent<MudChip<string>>(185);
             builder.AddComponentParameter(186, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () => OnNotOwnedClaimClose(claim)));
-            builder.AddComponentParameter(187, "Color", (Color?)Color.Default);
+            builder.AddComponentParameter(187, "Color", Color.Default);
             builder.AddAttribute(188, "ChildContent", (RenderFragment)(chip => chip.AddContent(189, claim)));
             builder.CloseComponent();
         }
