@@ -605,7 +605,7 @@ public class IdentityResourcesManagement : ComponentBase
         MudFieldRenderers.RenderLabeledTextField<string>(builder, 124, 125, Margin.Dense, 126, L["DisplayName"], 127, Model.DisplayName, 128,
             EventCallback.Factory.Create<string>(this, value => Model.DisplayName = value));
         builder.AddMarkupContent(129, "\r\n                        ");
-        MudFieldRenderers.RenderBoundTextField<string>(builder, 130, 131, Margin.Dense, 132, L["Description"], 133, Model.Description, 134,
+        MudFieldRenderers.RenderLabeledTextField<string>(builder, 130, 131, Margin.Dense, 132, L["Description"], 133, Model.Description, 134,
             EventCallback.Factory.Create<string>(this, value => Model.Description = value));
         builder.AddMarkupContent(135, "\r\n                        ");
         // The sequence numbers used here depend on RenderCheckBox taking six slots from the value
@@ -684,7 +684,7 @@ public class IdentityResourcesManagement : ComponentBase
             grid.AddComponentParameter(197, "xs", 12);
             grid.AddComponentParameter(198, "sm", 5);
             grid.AddAttribute(199, "ChildContent", (RenderFragment)(item =>
-                MudFieldRenderers.RenderLabeledBoundTextField<string>(item, 200, 201, Margin.Dense, 202, L["Key"], 203, Property.Key, 204,
+                MudFieldRenderers.RenderLabeledTextField<string>(item, 200, 201, Margin.Dense, 202, L["Key"], 203, Property.Key, 204,
                     EventCallback.Factory.Create<string>(this, value => Property.Key = value))));
             grid.CloseComponent();
             grid.AddMarkupContent(205, "\r\n                                ");
@@ -692,7 +692,7 @@ public class IdentityResourcesManagement : ComponentBase
             grid.AddComponentParameter(207, "xs", 12);
             grid.AddComponentParameter(208, "sm", 5);
             grid.AddAttribute(209, "ChildContent", (RenderFragment)(item =>
-                MudFieldRenderers.RenderLabeledTextInput<string>(item, 210, 211, Margin.Dense, 212, L["Value"], 213, Property.Value, 214,
+                MudFieldRenderers.RenderLabeledTextField<string>(item, 210, 211, Margin.Dense, 212, L["Value"], 213, Property.Value, 214,
                     EventCallback.Factory.Create<string>(this, value => Property.Value = value))));
             grid.CloseComponent();
             grid.AddMarkupContent(215, "\r\n                                ");
