@@ -80,14 +80,14 @@ public class ApiResourcesManagement : ComponentBase
         ("X509 Thumbprint","X509Thumbprint"),
     ];
     
-    private bool CanOpenDialog;
-    private bool CanBeDeleted;
+    private bool CanCreateEntity;
+    private bool CanDeleteEntity;
     private bool CanEditEntity;
     
     protected override async Task OnInitializedAsync()
     {
         // Permissions must be known before the toolbar is built, because SetToolbarItems adds the
-        // create button only when CanOpenDialog is true.
+        // create button only when CanCreateEntity is true.
         await SetPermissionValuesAsync();
         SetBreadcrumbItems();
         SetToolbarItems();
@@ -211,7 +211,7 @@ public class ApiResourcesManagement : ComponentBase
     private async Task DeleteEntity(ApiResourceWithDetailsDto dto)
     {
         // The Delete permission is checked again here, in addition to the disabled menu item.
-        if (!CanBeDeleted)
+        if (!CanDeleteEntity)
         {
             return;
         }
@@ -308,10 +308,7 @@ public class ApiResourcesManagement : ComponentBase
         
         if (MudDialog is not null)
         {
-            // The reference is copied into a local before the close is dispatched, so the lambda
-            // closes this dialog instance even if a later render replaces the captured field.
-            var dialog = MudDialog;
-            await InvokeAsync(() => dialog.CloseAsync());
+            await InvokeAsync(() => MudDialog.CloseAsync());
         }
         
         if (MudTable is not null)
@@ -426,9 +423,9 @@ public class ApiResourcesManagement : ComponentBase
     /// </summary>
     private async Task SetPermissionValuesAsync()
     {
-        CanOpenDialog = await AuthorizationService.IsGrantedAsync("IdentityServer.ApiResource.Create");
+        CanCreateEntity = await AuthorizationService.IsGrantedAsync("IdentityServer.ApiResource.Create");
         CanEditEntity = await AuthorizationService.IsGrantedAsync("IdentityServer.ApiResource.Update");
-        CanBeDeleted = await AuthorizationService.IsGrantedAsync("IdentityServer.ApiResource.Delete");
+        CanDeleteEntity = await AuthorizationService.IsGrantedAsync("IdentityServer.ApiResource.Delete");
     }
     
     #endregion
@@ -452,7 +449,7 @@ public class ApiResourcesManagement : ComponentBase
     /// </summary>
     private void SetToolbarItems()
     {
-        if (CanOpenDialog)
+        if (CanCreateEntity)
         {
             Toolbar.AddButton(L["CreateANewResource"], OpenCreateDialog, Icons.Material.Filled.Add);
         }
@@ -617,7 +614,7 @@ public class ApiResourcesManagement : ComponentBase
                     menuBuilder.CloseComponent();
                     
                     menuBuilder.OpenComponent<MudMenuItem>(68);
-                    menuBuilder.AddComponentParameter(69, "Disabled", !CanBeDeleted);
+                    menuBuilder.AddComponentParameter(69, "Disabled", !CanDeleteEntity);
                     menuBuilder.AddComponentParameter(70, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => DeleteEntity(context)));
                     menuBuilder.AddComponentParameter(71, "ChildContent", TextContent(72, L["Delete"]));
                     menuBuilder.CloseComponent();

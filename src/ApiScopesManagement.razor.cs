@@ -62,7 +62,7 @@ public class ApiScopesManagement : ComponentBase
     private MudTable<ApiScopeWithDetailsDto> _apiScopesTable;
     private MudDialog _apiScopeCreateOrEditDialog;
     private MudForm _apiScopeCreateOrEditForm;
-    private ApiScopeEditModel _operation;
+    private ApiScopeEditModel _editModel;
     private bool _canCreateApiScope;
     private bool _canEditApiScope;
     private bool _canDeleteApiScope;
@@ -101,7 +101,7 @@ public class ApiScopesManagement : ComponentBase
     }
 
 
-    private Task OnFilterTextChanged(KeyboardEventArgs obj)
+    private Task OnFilterKeyUp(KeyboardEventArgs obj)
     {
         // The search reloads only on Enter; typing just updates _filter through the bound value
         // callback.
@@ -141,7 +141,7 @@ public class ApiScopesManagement : ComponentBase
 
     private async Task OpenCreateApiScopesModalAsync()
     {
-        _operation = new ApiScopeEditModel
+        _editModel = new ApiScopeEditModel
         {
             IsNew = true,
             Enabled = true,
@@ -175,7 +175,7 @@ public class ApiScopesManagement : ComponentBase
 
         var data = await ApiScopeAppService.GetAsync(dto.Id);
         
-        _operation = new ApiScopeEditModel
+        _editModel = new ApiScopeEditModel
         {
             IsNew = false,
             Id = data.Id,
@@ -225,7 +225,7 @@ public class ApiScopesManagement : ComponentBase
     
     private async Task SaveApiScopesAsync()
     {
-        if (_operation is not null)
+        if (_editModel is not null)
         {
             if (_apiScopeCreateOrEditForm is not null)
             {
@@ -243,19 +243,19 @@ public class ApiScopesManagement : ComponentBase
                 .Select(x => new ApiScopeClaimDto { Type = x })
                 .ToList();
 
-            if (_operation.IsNew)
+            if (_editModel.IsNew)
             {
                 // Properties are always sent empty on create, because the Properties tab is only
                 // rendered for an existing scope and nothing can be added before the first save.
                 await ApiScopeAppService.CreateAsync(new CreateApiScopeDto
                 {
-                    Name = _operation.Name,
-                    DisplayName = _operation.DisplayName,
-                    Description = _operation.Description,
-                    Enabled = _operation.Enabled,
-                    Required = _operation.Required,
-                    Emphasize = _operation.Emphasize,
-                    ShowInDiscoveryDocument = _operation.ShowInDiscoveryDocument,
+                    Name = _editModel.Name,
+                    DisplayName = _editModel.DisplayName,
+                    Description = _editModel.Description,
+                    Enabled = _editModel.Enabled,
+                    Required = _editModel.Required,
+                    Emphasize = _editModel.Emphasize,
+                    ShowInDiscoveryDocument = _editModel.ShowInDiscoveryDocument,
                     UserClaims = claims,
                     Properties = new List<ApiScopePropertyDto>()
                 });
@@ -264,16 +264,16 @@ public class ApiScopesManagement : ComponentBase
             {
                 // Name is left out of the update, so a scope's name is fixed once created; the
                 // Info tab only renders the Name field when IsNew is true.
-                await ApiScopeAppService.UpdateAsync(_operation.Id, new UpdateApiScopeDto
+                await ApiScopeAppService.UpdateAsync(_editModel.Id, new UpdateApiScopeDto
                 {
-                    DisplayName = _operation.DisplayName,
-                    Description = _operation.Description,
-                    Enabled = _operation.Enabled,
-                    Required = _operation.Required,
-                    Emphasize = _operation.Emphasize,
-                    ShowInDiscoveryDocument = _operation.ShowInDiscoveryDocument,
+                    DisplayName = _editModel.DisplayName,
+                    Description = _editModel.Description,
+                    Enabled = _editModel.Enabled,
+                    Required = _editModel.Required,
+                    Emphasize = _editModel.Emphasize,
+                    ShowInDiscoveryDocument = _editModel.ShowInDiscoveryDocument,
                     UserClaims = claims,
-                    Properties = _operation.Properties
+                    Properties = _editModel.Properties
                 });
             }
 
@@ -338,7 +338,7 @@ public class ApiScopesManagement : ComponentBase
 
     private async Task OnAddPropertyAsync()
     {
-        if (_operation is not null)
+        if (_editModel is not null)
         {
             // Key is checked before Value, so when both are blank only the Key warning is shown.
             if (string.IsNullOrWhiteSpace(_newProp.Key))
@@ -353,14 +353,14 @@ public class ApiScopesManagement : ComponentBase
             {
                 // Properties may be null on a model built elsewhere; it is created here so Add
                 // does not throw.
-                _operation.Properties ??= [];
+                _editModel.Properties ??= [];
             
                 // A pair is skipped only when both key and value match an existing row, so the
                 // same key with a different value is added as a second row. The input fields are
                 // cleared only after a successful add, so a duplicate entry stays in place.
-                if (!_operation.Properties.Any(x => x.Key == _newProp.Key && x.Value == _newProp.Value))
+                if (!_editModel.Properties.Any(x => x.Key == _newProp.Key && x.Value == _newProp.Value))
                 {
-                    _operation.Properties.Add(new ApiScopePropertyDto { Key = _newProp.Key, Value = _newProp.Value });
+                    _editModel.Properties.Add(new ApiScopePropertyDto { Key = _newProp.Key, Value = _newProp.Value });
                     _newProp = new ApiScopePropertyDto();
                 }
             }
@@ -446,7 +446,7 @@ public class ApiScopesManagement : ComponentBase
                 22, Adornment.Start,
                 23, Icons.Material.Filled.Search,
                 24, true,
-                25, EventCallback.Factory.Create<KeyboardEventArgs>(this, OnFilterTextChanged),
+                25, EventCallback.Factory.Create<KeyboardEventArgs>(this, OnFilterKeyUp),
                 26, _filter,
                 27, EventCallback.Factory.Create<string>(this, value => _filter = value));
         }));
@@ -524,15 +524,15 @@ public class ApiScopesManagement : ComponentBase
         builder.OpenComponent<MudText>(96);
         builder.AddComponentParameter(97, "Typo", Typo.h6);
         builder.AddAttribute(98, "ChildContent", (RenderFragment)(text =>
-            text.AddContent(99, ((_operation?.IsNew ?? false) ? L["Create"] : L["Edit"]).Value)));
+            text.AddContent(99, ((_editModel?.IsNew ?? false) ? L["Create"] : L["Edit"]).Value)));
         builder.CloseComponent();
     }
 
     private void BuildDialogContent(RenderTreeBuilder builder)
     {
         // The form is only rendered once a create or edit has set the model, because the tabs read
-        // _operation without a null check.
-        if (_operation != null)
+        // _editModel without a null check.
+        if (_editModel != null)
         {
             builder.OpenComponent<MudForm>(101);
             builder.AddComponentParameter(102, "Class", "pa-2");
@@ -564,7 +564,7 @@ public class ApiScopesManagement : ComponentBase
             tabs.CloseComponent();
             // The Properties tab is hidden for a new scope; properties can only be edited on an
             // existing one.
-            if (!_operation.IsNew)
+            if (!_editModel.IsNew)
             {
                 tabs.OpenComponent<MudTabPanel>(185);
                 tabs.AddComponentParameter(186, "Text", L["Properties"].Value);
@@ -577,31 +577,31 @@ public class ApiScopesManagement : ComponentBase
 
     private void BuildInfoTab(RenderTreeBuilder builder)
     {
-        if (_operation.IsNew)
+        if (_editModel.IsNew)
         {
             MudComponentRenderers.MudFieldRenderers.RenderRequiredTextField<string>(builder, 113, 114, Margin.Dense,
                 115, L["Name"].Value,
                 116, true,
-                117, _operation.Name,
-                118, EventCallback.Factory.Create<string>(this, value => _operation.Name = value));
+                117, _editModel.Name,
+                118, EventCallback.Factory.Create<string>(this, value => _editModel.Name = value));
         }
         MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 119, 120, Margin.Dense,
             121, L["DisplayName"].Value,
-            122, _operation.DisplayName,
-            123, EventCallback.Factory.Create<string>(this, value => _operation.DisplayName = value));
+            122, _editModel.DisplayName,
+            123, EventCallback.Factory.Create<string>(this, value => _editModel.DisplayName = value));
         builder.AddMarkupContent(124, "\r\n                        ");
         MudComponentRenderers.MudFieldRenderers.RenderLabeledTextField<string>(builder, 125, 126, Margin.Dense,
             127, L["Description"].Value,
-            128, _operation.Description,
-            129, EventCallback.Factory.Create<string>(this, value => _operation.Description = value));
+            128, _editModel.Description,
+            129, EventCallback.Factory.Create<string>(this, value => _editModel.Description = value));
         builder.AddMarkupContent(130, "\r\n                        ");
-        BuildCheckBox(builder, 131, L["Required"].Value, _operation.Required, value => _operation.Required = value);
+        BuildCheckBox(builder, 131, L["Required"].Value, _editModel.Required, value => _editModel.Required = value);
         builder.AddMarkupContent(137, "\r\n                        ");
-        BuildCheckBox(builder, 138, L["Enabled"].Value, _operation.Enabled, value => _operation.Enabled = value);
+        BuildCheckBox(builder, 138, L["Enabled"].Value, _editModel.Enabled, value => _editModel.Enabled = value);
         builder.AddMarkupContent(144, "\r\n                        ");
-        BuildCheckBox(builder, 145, L["ShowInDiscoveryDocument"].Value, _operation.ShowInDiscoveryDocument, value => _operation.ShowInDiscoveryDocument = value);
+        BuildCheckBox(builder, 145, L["ShowInDiscoveryDocument"].Value, _editModel.ShowInDiscoveryDocument, value => _editModel.ShowInDiscoveryDocument = value);
         builder.AddMarkupContent(151, "\r\n                        ");
-        BuildCheckBox(builder, 152, L["Emphasize"].Value, _operation.Emphasize, value => _operation.Emphasize = value);
+        BuildCheckBox(builder, 152, L["Emphasize"].Value, _editModel.Emphasize, value => _editModel.Emphasize = value);
     }
 
     /// <summary>
@@ -664,9 +664,9 @@ public class ApiScopesManagement : ComponentBase
         builder.CloseComponent();
         // The table is left out when there are no properties, so an empty or null list renders
         // only the input row.
-        if (_operation.Properties?.Any() ?? false)
+        if (_editModel.Properties?.Any() ?? false)
         {
-            MudComponentRenderers.MudFieldRenderers.RenderDenseTable<ApiScopePropertyDto>(builder, 223, 224, _operation.Properties,
+            MudComponentRenderers.MudFieldRenderers.RenderDenseTable<ApiScopePropertyDto>(builder, 223, 224, _editModel.Properties,
                 225, true,
                 226, 0,
                 227, true,
@@ -751,7 +751,7 @@ public class ApiScopesManagement : ComponentBase
             cell.AddComponentParameter(252, "Size", Size.Small);
             // Removal is by reference on the dialog's copy of the list and takes effect on the
             // server only after Save.
-            cell.AddComponentParameter(253, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _operation.Properties.Remove(context)));
+            cell.AddComponentParameter(253, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, () => _editModel.Properties.Remove(context)));
             cell.CloseComponent();
         }));
         row.CloseComponent();

@@ -388,7 +388,7 @@ public class IdentityResourcesManagement : ComponentBase
 
                 if (!Model.Properties.Any(x => x.Key == Property.Key && x.Value == Property.Value))
                 {
-                    Model?.Properties?.Add(new IdentityResourcePropertyDto { Key = Property.Key, Value = Property.Value });
+                    Model.Properties.Add(new IdentityResourcePropertyDto { Key = Property.Key, Value = Property.Value });
                     // The inputs are cleared only after a successful add, so the next entry starts
                     // empty.
                     Property = new IdentityResourcePropertyDto();
