@@ -26,7 +26,7 @@ public class ApiResourcesTests : PageTest
     }
 
     [Fact]
-    public void A1_BrowseAndSearch()
+    public void BrowseAndSearch()
     {
         Create("orders-api", "billing-api");
         Assert.Equal(2, Rows().Count);
@@ -35,7 +35,7 @@ public class ApiResourcesTests : PageTest
     }
 
     [Fact]
-    public void A2_Create()
+    public void CreateThroughTheDialog()
     {
         Open<ApiResourcesManagement>();
         Click("CreateANewResource");
@@ -54,7 +54,7 @@ public class ApiResourcesTests : PageTest
     }
 
     [Fact]
-    public void A3_Edit()
+    public void Edit()
     {
         foreach (var scope in new[] { "orders.read", "orders.write" })
         {
@@ -80,7 +80,7 @@ public class ApiResourcesTests : PageTest
     }
 
     [Fact]
-    public void A4_DeleteAfterConfirming()
+    public void DeleteAfterConfirming()
     {
         Create("orders-api");
         DeleteAnsweringNoThenYes("orders-api");

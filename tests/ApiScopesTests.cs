@@ -24,7 +24,7 @@ public class ApiScopesTests : PageTest
     }
 
     [Fact]
-    public void S1_BrowseAndSearch()
+    public void BrowseAndSearch()
     {
         Create("orders", "billing");
         Assert.Equal(2, Rows().Count);
@@ -33,7 +33,7 @@ public class ApiScopesTests : PageTest
     }
 
     [Fact]
-    public void S2_Create()
+    public void CreateThroughTheDialog()
     {
         Open<ApiScopesManagement>();
         Click("CreateANewScope");
@@ -55,7 +55,7 @@ public class ApiScopesTests : PageTest
     }
 
     [Fact]
-    public void S3_Edit()
+    public void Edit()
     {
         Create("orders");
         RowMenu("orders", "Edit");
@@ -74,7 +74,7 @@ public class ApiScopesTests : PageTest
     }
 
     [Fact]
-    public void S4_DeleteAfterConfirming()
+    public void DeleteAfterConfirming()
     {
         Create("orders");
         DeleteAnsweringNoThenYes("orders");

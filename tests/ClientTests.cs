@@ -38,7 +38,7 @@ public class ClientTests : PageTest
     }
 
     [Fact]
-    public void C1_BrowseSearchAndPage()
+    public void BrowseSearchAndPage()
     {
         for (var i = 1; i <= 12; i++)
         {
@@ -53,7 +53,7 @@ public class ClientTests : PageTest
     }
 
     [Fact]
-    public void C2_Create()
+    public void CreateThroughTheDialog()
     {
         OpenWithResources();
         Click("CreateANewClient");
@@ -89,7 +89,7 @@ public class ClientTests : PageTest
     }
 
     [Fact]
-    public void C3_Edit()
+    public void Edit()
     {
         CreateAndEdit(["profile", "orders.read"]);
         Set("ClientName", "Spa 2");
@@ -152,7 +152,7 @@ public class ClientTests : PageTest
     }
 
     [Fact]
-    public void C4_DeleteAfterConfirming()
+    public void DeleteAfterConfirming()
     {
         Store.CreateAsync(new CreateClientDto { ClientId = "spa", ClientName = "Spa" });
         Open<ClientManagement>();
@@ -161,7 +161,7 @@ public class ClientTests : PageTest
     }
 
     [Fact]
-    public void C5_Permissions()
+    public void PermissionsItemStoresGrantsForTheClient()
     {
         Store.CreateAsync(new CreateClientDto { ClientId = "spa", ClientName = "Spa" });
         Open<ClientManagement>();
@@ -172,7 +172,7 @@ public class ClientTests : PageTest
         Assert.True(Get<PermissionGrantStore>().IsGranted("IdentityServer.ApiScope", "C", "Spa"));
         RowMenu("spa", "Permissions");
         Assert.Equal(["IdentityServer.ApiScope"], Dialogs.FindAll(".mud-checkbox").Where(c => c.QuerySelector("input")!.HasAttribute("checked")).Select(c => c.TextContent.Trim()));
-        }
+    }
 
     [Fact]
     public void AddFormsWarnOnEmptyFieldsAndSkipDuplicates()

@@ -25,7 +25,7 @@ public class IdentityResourcesTests : PageTest
     }
 
     [Fact]
-    public void I1_BrowseAndSearch()
+    public void BrowseAndSearch()
     {
         Create("openid", "profile");
         Assert.Equal(2, Rows().Count);
@@ -34,7 +34,7 @@ public class IdentityResourcesTests : PageTest
     }
 
     [Fact]
-    public void I2_Create()
+    public void CreateThroughTheDialog()
     {
         Open<IdentityResourcesManagement>();
         Click("CreateANewResource");
@@ -57,7 +57,7 @@ public class IdentityResourcesTests : PageTest
     }
 
     [Fact]
-    public void I3_Edit()
+    public void Edit()
     {
         Create("profile");
         RowMenu("profile", "Edit");
@@ -75,7 +75,7 @@ public class IdentityResourcesTests : PageTest
     }
 
     [Fact]
-    public void I4_DeleteAfterConfirming()
+    public void DeleteAfterConfirming()
     {
         Create("profile");
         DeleteAnsweringNoThenYes("profile");

@@ -28,7 +28,7 @@ public class PermissionTests : PageTest
     [InlineData(typeof(IdentityResourcesManagement), "IdentityServer.IdentityResource", "CreateANewResource")]
     [InlineData(typeof(ApiResourcesManagement), "IdentityServer.ApiResource", "CreateANewResource")]
     [InlineData(typeof(ApiScopesManagement), "IdentityServer.ApiScope", "CreateANewScope")]
-    public void P1_ButtonsMenuItemsAndPageFollowThePermissions(Type page, string policy, string createButton)
+    public void ButtonsMenuItemsAndPageFollowThePermissions(Type page, string policy, string createButton)
     {
         Get<IClientAppService>().CreateAsync(new() { ClientId = "x", ClientName = "x" });
         Get<IIdentityResourceAppService>().CreateAsync(new() { Name = "x" });
