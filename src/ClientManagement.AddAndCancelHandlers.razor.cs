@@ -9,7 +9,6 @@ using Volo.Abp.IdentityServer.Client.Dtos;
 
 namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
 
-[Authorize("IdentityServer.Client")]
 public partial class ClientManagement : ComponentBase
 {
     // Client claims update

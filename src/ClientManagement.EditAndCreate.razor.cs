@@ -140,7 +140,7 @@ public partial class ClientManagement
             }
         }
 
-        // Saved scopes are the assigned ones plus every identity resource scope selected,
+        // Saved scopes are the assigned ones plus every API resource scope selected,
         // concatenated without removing duplicates.
         var scopes = createAssignedIdentityResources.ToList();
         scopes.AddRange(createApiResourceScopes.SelectMany(x => x.Value));

@@ -18,7 +18,6 @@ using Volo.Abp.IdentityServer.IdentityResource.Dtos;
 
 namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
 
-[Authorize("IdentityServer.Client")]
 public partial class ClientManagement : ComponentBase
 {
     private async Task LoadClients()

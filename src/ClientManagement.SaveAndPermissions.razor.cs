@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Components;
 
 namespace Volo.Abp.IdentityServer.Blazor.MudBlazor.Pages.IdentityServer;
 
-[Authorize("IdentityServer.Client")]
 public partial class ClientManagement : ComponentBase
 {
     /// <summary>
