@@ -311,8 +311,8 @@ public partial class ClientManagement
         {
             builder.OpenComponent<MudChip<string>>(4);
             // The foreach variable is new on each iteration, so each handler moves only its own
-            // resource name. Closing a chip moves the name into the other list, and the re-render that
-            // follows redraws both lists.
+            // resource name. Closing a chip moves the name into the other list, and the re-render
+            // that follows redraws both lists.
             builder.AddComponentParameter(5, "OnClose", EventCallback.Factory.Create<MudChip<string>>(this, () =>
             {
                 createAssignedIdentityResources.Remove(itemName);
